@@ -1,0 +1,81 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Zooms a selected feed photo into an overlay ScrollRect and returns it to its slot on close.
+/// </summary>
+public class InstagramScaleImage : MonoBehaviour
+{
+	public ScrollRect scrollRect;
+
+	private Image _backgroundImage;
+	private Transform _previousParent;
+	public float fadeDuration = 0.1f;
+
+	private Vector2 _previousPosition = Vector2.zero;
+	public Color backTargetColor = Color.black;
+
+	void Awake()
+	{
+        _backgroundImage = scrollRect.GetComponent<Image>();
+    }
+
+	void OnEnable()
+	{
+		ScreenshotProperties.OnPhotoSelected += OnPhotoSelected;
+	}
+
+
+	void OnDisable()
+	{
+		ScreenshotProperties.OnPhotoSelected -= OnPhotoSelected;
+	}
+
+	/// <summary>
+	/// Parent and local position are stored so EndPhotoZooming can put the photo back.
+	/// </summary>
+	void OnPhotoSelected(RectTransform transform)
+	{
+		_previousParent = transform.parent;
+		_previousPosition = transform.localPosition;
+
+        // Disabled so taps on the zoomed photo do not select it again.
+        transform.GetComponent<Button>().interactable = false;
+
+        transform.gameObject.AddComponent<PhotoZoomPinch>();
+
+        scrollRect.gameObject.SetActive(true);
+        transform.SetParent(scrollRect.transform);
+        scrollRect.content = transform;
+
+        // SetUpdate(true) keeps these tweens running on unscaled time, even when timeScale is
+        // zero.
+        _backgroundImage.DOFade(0.75f, fadeDuration).SetUpdate(true);
+        transform.DOScale(1.7f, fadeDuration).SetUpdate(true);
+	}
+
+    /// <summary>
+    /// Expects a photo to be zoomed, because content is null otherwise.
+    /// </summary>
+    public void EndPhotoZooming()
+    {
+        scrollRect.content.SetParent(_previousParent);
+
+        Destroy(scrollRect.content.GetComponent<PhotoZoomPinch>());
+
+        Sequence s = DOTween.Sequence();
+        s.SetUpdate(true);
+
+        s.Append(scrollRect.content.DOAnchorPos(_previousPosition, fadeDuration, true));
+        s.Join(scrollRect.content.DOScale(1f, fadeDuration));
+        s.Join(_backgroundImage.DOFade(0f, fadeDuration).OnComplete(() =>
+                                                             {
+                                                                 scrollRect.content.localPosition = _previousPosition;
+                                                                 scrollRect.content.GetComponent<Button>().interactable = true;
+                                                                 scrollRect.content = null;
+
+                                                                 scrollRect.gameObject.SetActive(false);
+                                                             }));
+    }
+}

@@ -31,7 +31,7 @@ public class CloudMovement : Updater
 		}
 
 		StartCoroutine(CheckCoroutine());
-		UpdateManager.Instance.RegisterUpdater(this, isLateUpdate:true);
+		UpdateManager.Instance.RegisterUpdater(this, lateUpdate:true);
 	}
 
 	public override void LateUpdateMe()

@@ -20,12 +20,12 @@ public class GroundEnemyMovement : Updater
 
     private void OnEnable()
     {
-        UpdateManager.Instance.RegisterUpdater(this, isLateUpdate:true);
+        UpdateManager.Instance.RegisterUpdater(this, lateUpdate:true);
     }
 
     private void OnDisable()
     {
-        UpdateManager.Instance.UnregisterUpdater(this, isLateUpdate: true);
+        UpdateManager.Instance.UnregisterUpdater(this, lateUpdate: true);
     }
 
     private void Start()

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using MarchingBytes;
 using UnityEngine.UI;
 
 public class InstagramUI : MonoBehaviour

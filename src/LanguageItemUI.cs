@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MarchingBytes;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Events;
 
 /// <summary>

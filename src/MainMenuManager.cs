@@ -1,10 +1,8 @@
 using System;
 using UnityEngine.EventSystems;
-using Assets.Scripts.Bonus;
 using DG.Tweening;
 using SA.Common.Pattern;
 using UnityEngine;
-using Assets.Scripts.Utils;
 using UnityEngine.UI;
 
 /// <summary>

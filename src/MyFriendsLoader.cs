@@ -1,7 +1,6 @@
 using UnityEngine;
 
-[System.Serializable]
-public class PictureProperties
+public partial class PictureProperties
 {
     public UnityEngine.UI.Image source;
     public Sprite sprite;

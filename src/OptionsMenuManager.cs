@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Utils;
 
 /// <summary>
 /// Sub-menus reroute the shared return button back to the options root instead of its inspector

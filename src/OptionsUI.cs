@@ -37,7 +37,7 @@ public class OptionsUI : MonoBehaviour
 			accelerometerSlider.onValueChanged.RemoveListener(AccelerometerControl);
 			buttonsSlider.onValueChanged.RemoveListener(ButtonsControl);
 			GameSettingsManager.Instance.SetAccelerometerInput((int)accelerometerSlider.value);
-			GameSettingsManager.Instance.SetAccelerometerInput((int)buttonsSlider.value);
+			GameSettingsManager.Instance.SetButtonsInput((int)buttonsSlider.value);
 		}
 		// The slider's -40 end is saved as -80; any other position is saved unchanged.
 		GameSettingsManager.Instance.SetMusicVolume(((musicSlider.value == -40f) ? (-80f) : musicSlider.value));

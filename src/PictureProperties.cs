@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Serializable so the Unity inspector can edit its fields inside lists.
 /// </summary>
 [System.Serializable]
-public class PictureProperties
+public partial class PictureProperties
 {
 	public Sprite friendSprite;
 	public string pictureOrFriendName;

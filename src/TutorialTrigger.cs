@@ -3,8 +3,19 @@ using UnityEngine;
 public class TutorialTrigger : MonoBehaviour
 {
     public float delay;
+    public TutorialOwl owl;
 
     public event Callback<TutorialTrigger, float> OnTutorialTriggerCallback;
+
+    private void OnEnable()
+    {
+        if (owl != null) owl.OnOwlPressed += OnOwlPressed;
+    }
+
+    private void OnDisable()
+    {
+        if (owl != null) owl.OnOwlPressed -= OnOwlPressed;
+    }
 
     private void OnTriggerEnter(Collider other)
     {

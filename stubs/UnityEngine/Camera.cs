@@ -1,0 +1,111 @@
+// Stand-in for the Unity engine (UnityEngine): cameras, screen and frustum math; plain, no rendering.
+using System;
+
+namespace UnityEngine
+{
+    public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
+
+    /// <summary>Screen size: 1280x720 until the host calls SetResolution; back to that on EngineHost.Reset.</summary>
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+        static Screen() { EngineHost.Resetting += () => SetResolution(1280, 720, false); }
+        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
+    }
+
+    /// <summary>A camera looking along its transform's forward; projection math from the Screen size.</summary>
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
+        public bool orthographic;
+        public TransparencySortMode transparencySortMode;
+        float _aspect;
+        public float aspect { get { return _aspect > 0f ? _aspect : (float)Screen.width / Screen.height; } set { _aspect = value; } }
+        public void ResetAspect() { _aspect = 0f; }
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (var c in FindObjectsOfType<Camera>())
+                    if (c.enabled && c.CompareTag("MainCamera")) return c;
+                return null;
+            }
+        }
+
+        // Half size of the view at distance 1 (perspective) or in world units (orthographic).
+        Vector2 Half { get { float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); return new Vector2(h * aspect, h); } }
+        Vector2 Ndc(Vector3 p) { return new Vector2(p.x / Screen.width * 2f - 1f, p.y / Screen.height * 2f - 1f); }
+
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            Vector2 n = Ndc(p), h = Half;
+            float s = orthographic ? 1f : p.z;
+            return transform.position + transform.rotation * new Vector3(n.x * h.x * s, n.y * h.y * s, p.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            Vector2 h = Half;
+            float s = orthographic ? 1f : l.z;
+            return new Vector3((l.x / (h.x * s) + 1f) * 0.5f * Screen.width, (l.y / (h.y * s) + 1f) * 0.5f * Screen.height, l.z);
+        }
+
+        public Ray ScreenPointToRay(Vector3 p)
+        {
+            Vector2 n = Ndc(p), h = Half;
+            Quaternion r = transform.rotation;
+            if (orthographic)
+                return new Ray(transform.position + r * new Vector3(n.x * h.x, n.y * h.y, nearClipPlane), r * Vector3.forward);
+            Vector3 d = new Vector3(n.x * h.x, n.y * h.y, 1f);
+            return new Ray(transform.position + r * (d * nearClipPlane), r * d);
+        }
+
+        // Left, right, bottom, top, near, far; normals point inside.
+        internal Plane[] FrustumPlanes()
+        {
+            Vector3 pos = transform.position;
+            Quaternion r = transform.rotation;
+            Vector2 h = Half;
+            Vector3 fwd = r * Vector3.forward;
+            var planes = new Plane[6];
+            if (orthographic)
+            {
+                planes[0] = new Plane(r * Vector3.right, pos + r * new Vector3(-h.x, 0, 0));
+                planes[1] = new Plane(r * Vector3.left, pos + r * new Vector3(h.x, 0, 0));
+                planes[2] = new Plane(r * Vector3.up, pos + r * new Vector3(0, -h.y, 0));
+                planes[3] = new Plane(r * Vector3.down, pos + r * new Vector3(0, h.y, 0));
+            }
+            else
+            {
+                planes[0] = new Plane(r * new Vector3(1, 0, h.x).normalized, pos);
+                planes[1] = new Plane(r * new Vector3(-1, 0, h.x).normalized, pos);
+                planes[2] = new Plane(r * new Vector3(0, 1, h.y).normalized, pos);
+                planes[3] = new Plane(r * new Vector3(0, -1, h.y).normalized, pos);
+            }
+            planes[4] = new Plane(fwd, pos + fwd * nearClipPlane);
+            planes[5] = new Plane(-fwd, pos + fwd * farClipPlane);
+            return planes;
+        }
+    }
+
+    public static class GeometryUtility
+    {
+        public static Plane[] CalculateFrustumPlanes(Camera camera) { return camera.FrustumPlanes(); }
+
+        /// <summary>True unless the box lies wholly behind one of the planes.</summary>
+        public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
+        {
+            Vector3 c = bounds.center, e = bounds.extents;
+            foreach (var p in planes)
+            {
+                Vector3 n = p.normal;
+                float r = e.x * Math.Abs(n.x) + e.y * Math.Abs(n.y) + e.z * Math.Abs(n.z);
+                if (Vector3.Dot(n, c) + p.distance + r < 0f) return false;
+            }
+            return true;
+        }
+    }
+}

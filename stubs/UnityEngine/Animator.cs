@@ -8,12 +8,9 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int shortNameHash { get; internal set; }
-        public int fullPathHash { get; internal set; }
         public int tagHash { get; internal set; }
         public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == shortNameHash || h == fullPathHash; }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == tagHash;
+        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     /// <summary>Scripts on animator states; the Animator calls them on entering, each frame in, and on leaving a state.</summary>
@@ -36,10 +33,8 @@ namespace UnityEngine
         readonly List<StateMachineBehaviour> everyState = new List<StateMachineBehaviour>();
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         State current, first;
-        float stateTime;
 
         public AnimatorUpdateMode updateMode { get; set; }
-        public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name)
         {
@@ -77,20 +72,13 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(current);
         AnimatorStateInfo Info(State s) => s == null ? new AnimatorStateInfo { length = 1f } : new AnimatorStateInfo
         {
-            shortNameHash = StringToHash(s.name), fullPathHash = StringToHash("Base Layer." + s.name),
-            tagHash = StringToHash(s.tag ?? ""), length = s.length, normalizedTime = s.length > 0f ? stateTime / s.length : 0f
+            shortNameHash = StringToHash(s.name), tagHash = StringToHash(s.tag ?? ""), length = s.length
         };
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
             foreach (var b in AllBehaviours()) if (b is T t) return t;
             return null;
-        }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            var l = new List<T>();
-            foreach (var b in AllBehaviours()) if (b is T t) l.Add(t);
-            return l.ToArray();
         }
         IEnumerable<StateMachineBehaviour> AllBehaviours()
         {
@@ -120,13 +108,13 @@ namespace UnityEngine
             var old = current;
             bool run = isActiveAndEnabled;
             if (run && old != null) foreach (var b in Of(old)) Safe(() => b.OnStateExit(this, Info(old), 0));
-            current = s; stateTime = 0f;
+            current = s;
             if (run) foreach (var b in Of(s)) Safe(() => b.OnStateEnter(this, Info(s), 0));
         }
         static void Safe(System.Action a) { try { a(); } catch (System.Exception e) { Debug.LogException(e); } }
         List<StateMachineBehaviour> Of(State s) { var l = new List<StateMachineBehaviour>(s.behaviours); l.AddRange(everyState); return l; }
 
-        /// <summary>Once a frame: enters the default state, advances state time, calls OnStateUpdate.</summary>
+        /// <summary>Once a frame: enters the default state, or calls OnStateUpdate of the current one.</summary>
         internal static void UpdateAll()
         {
             foreach (var g in World.objects.ToArray())
@@ -135,7 +123,6 @@ namespace UnityEngine
                         if (c is Animator a && a.enabled && !a.destroyed)
                         {
                             if (a.current == null) { if (a.first != null) a.SetState(a.first.name); continue; }
-                            a.stateTime += (a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * a.speed;
                             var s = a.current;
                             foreach (var b in a.Of(s)) if (a.current == s && a.isActiveAndEnabled) Safe(() => b.OnStateUpdate(a, a.Info(s), 0));
                         }

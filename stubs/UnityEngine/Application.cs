@@ -21,12 +21,12 @@ namespace UnityEngine
         }
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static bool isPlaying => true;
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void Quit() => Debug.Log("Application.Quit");
         public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
         public static void LoadLevel(int index) => SceneManager.LoadScene(index);
         public static void LoadLevel(string name) => SceneManager.LoadScene(name);
+        internal static void Clear() { targetFrameRate = -1; systemLanguage = SystemLanguage.English; }
     }
 
     /// <summary>Saved values in memory; Save() writes persistentDataPath/PlayerPrefs.txt, read back at first use.</summary>
@@ -46,8 +46,7 @@ namespace UnityEngine
                         var p = line.Split('\t');
                         if (p.Length != 3) continue;
                         if (p[0] == "i") d[p[1]] = int.Parse(p[2], CultureInfo.InvariantCulture);
-                        else if (p[0] == "f") d[p[1]] = float.Parse(p[2], CultureInfo.InvariantCulture);
-                        else d[p[1]] = Uri.UnescapeDataString(p[2]);
+                        else d[p[1]] = float.Parse(p[2], CultureInfo.InvariantCulture);
                     }
                 return d;
             }
@@ -56,20 +55,16 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => D.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => D[key] = value;
         public static void SetFloat(string key, float value) => D[key] = value;
-        public static void SetString(string key, string value) => D[key] = value;
         public static bool HasKey(string key) => D.ContainsKey(key);
         public static void DeleteKey(string key) => D.Remove(key);
-        public static void DeleteAll() => D.Clear();
         public static void Save()
         {
             var lines = new List<string>();
             foreach (var kv in D)
                 lines.Add(kv.Value is int i ? "i\t" + kv.Key + "\t" + i.ToString(CultureInfo.InvariantCulture)
-                    : kv.Value is float f ? "f\t" + kv.Key + "\t" + f.ToString("R", CultureInfo.InvariantCulture)
-                    : "s\t" + kv.Key + "\t" + Uri.EscapeDataString((string)kv.Value));
+                    : "f\t" + kv.Key + "\t" + ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture));
             File.WriteAllLines(FilePath, lines);
         }
     }
@@ -105,8 +100,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < layers.Length ? layers[layer] : "";
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 }
 

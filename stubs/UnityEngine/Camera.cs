@@ -22,7 +22,6 @@ namespace UnityEngine
         public TransparencySortMode transparencySortMode;
         float _aspect;
         public float aspect { get { return _aspect > 0f ? _aspect : (float)Screen.width / Screen.height; } set { _aspect = value; } }
-        public void ResetAspect() { _aspect = 0f; }
 
         public static Camera main
         {
@@ -43,14 +42,6 @@ namespace UnityEngine
             Vector2 n = Ndc(p), h = Half;
             float s = orthographic ? 1f : p.z;
             return transform.position + transform.rotation * new Vector3(n.x * h.x * s, n.y * h.y * s, p.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            Vector2 h = Half;
-            float s = orthographic ? 1f : l.z;
-            return new Vector3((l.x / (h.x * s) + 1f) * 0.5f * Screen.width, (l.y / (h.y * s) + 1f) * 0.5f * Screen.height, l.z);
         }
 
         public Ray ScreenPointToRay(Vector3 p)

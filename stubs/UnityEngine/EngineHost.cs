@@ -42,9 +42,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Runs n frames of the given length.</summary>
-        public static void Frames(int n, float deltaTime = 1f / 60f) { for (int i = 0; i < n; i++) Frame(deltaTime); }
-
         /// <summary>Sends OnApplicationPause(paused) to the scripts of active objects.</summary>
         public static void ApplicationPause(bool paused)
         {
@@ -54,7 +51,8 @@ namespace UnityEngine
         /// <summary>A prefab root: never awoken or found, not in the scene; Instantiate it to get live copies.</summary>
         public static GameObject Prefab(string name) => new GameObject(name, true) { asset = true };
 
-        /// <summary>Destroys every object (OnDisable/OnDestroy), clears time, input, coroutines, invokes, the loaded prefs and the scene, then raises Resetting.</summary>
+        /// <summary>Destroys every object (OnDisable/OnDestroy); clears time, input, coroutines, invokes, the loaded prefs (the file stays), the scene, the log,
+        /// targetFrameRate and systemLanguage (persistentDataPath, Scenes and SceneBuilder stay); then raises Resetting.</summary>
         public static void Reset()
         {
             foreach (var g in World.objects.ToArray()) if (g.transform.par is null) World.DestroyNow(g);
@@ -64,6 +62,7 @@ namespace UnityEngine
             SceneManager.Clear();
             Time.Clear();
             Input.Clear();
+            Application.Clear();
             PlayerPrefs.Unload();
             Log.Clear();
             Resetting?.Invoke();
@@ -111,8 +110,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
     }
     /// <summary>A yield that waits while keepWaiting is true (checked once a frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator
@@ -127,12 +124,6 @@ namespace UnityEngine
         readonly Func<bool> f;
         public WaitUntil(Func<bool> predicate) { f = predicate; }
         public override bool keepWaiting => !f();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> f;
-        public WaitWhile(Func<bool> predicate) { f = predicate; }
-        public override bool keepWaiting => f();
     }
     /// <summary>Waits in unscaled time.</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction

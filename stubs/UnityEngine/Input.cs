@@ -8,9 +8,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -30,7 +28,6 @@ namespace UnityEngine
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static Touch[] touches => (Touch[])touchList.Clone();
         public static int touchCount => touchList.Length;
-        public static Touch GetTouch(int index) => touchList[index];
         public static Vector3 acceleration { get; set; }
 
         public static void PressKey(KeyCode key, bool hold = false) { down.Add(key); held.Add(key); if (hold) kept.Add(key); }

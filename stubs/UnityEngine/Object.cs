@@ -57,7 +57,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     /// <summary>A component that can be switched on and off.</summary>
@@ -121,7 +120,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => World.invokes.Add(new World.Inv { mb = this, name = methodName, at = Time.t + time, rep = repeatRate });
         public void CancelInvoke() => World.invokes.RemoveAll(i => ReferenceEquals(i.mb, this));
         public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => ReferenceEquals(i.mb, this) && i.name == methodName);
-        public bool IsInvoking(string methodName) => World.invokes.Exists(i => ReferenceEquals(i.mb, this) && i.name == methodName);
     }
 
     /// <summary>A node of the scene: components, a transform, active state.</summary>

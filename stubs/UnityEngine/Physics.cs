@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): colliders, raycasts and rigidbody state; plain, no collision solving.
 using System;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -73,7 +72,7 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float bounciness, dynamicFriction = 0.6f, staticFriction = 0.6f;
+        public float bounciness;
         public PhysicMaterial() : this("") { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -92,7 +91,7 @@ namespace UnityEngine
                 if (!_instanced)
                 {
                     var m = _material;
-                    _material = m == null ? new PhysicMaterial() : new PhysicMaterial(m.name + " (Instance)") { bounciness = m.bounciness, dynamicFriction = m.dynamicFriction, staticFriction = m.staticFriction };
+                    _material = m == null ? new PhysicMaterial() : new PhysicMaterial(m.name + " (Instance)") { bounciness = m.bounciness };
                     _instanced = true;
                 }
                 return _material;
@@ -201,33 +200,18 @@ namespace UnityEngine
             isGrounded = flags == CollisionFlags.Below;
             velocity = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
             if (flags != CollisionFlags.None)
-            {
-                var h = new ControllerColliderHit(this, hit.collider, hit.point, hit.normal, motion);
-                foreach (var mb in GetComponents<MonoBehaviour>())
-                {
-                    var mi = mb.GetType().GetMethod("OnControllerColliderHit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                    if (mi != null) mi.Invoke(mb, new object[] { h });
-                }
-            }
+                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit(hit.collider, hit.point, hit.normal));
             return flags;
         }
     }
 
     public class ControllerColliderHit
     {
-        public CharacterController controller { get; private set; }
         public Collider collider { get; private set; }
         public Vector3 point { get; private set; }
         public Vector3 normal { get; private set; }
-        public Vector3 moveDirection { get; private set; }
-        public float moveLength { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public ControllerColliderHit(CharacterController controller, Collider collider, Vector3 point, Vector3 normal, Vector3 motion)
-        {
-            this.controller = controller; this.collider = collider; this.point = point; this.normal = normal;
-            moveDirection = motion.normalized; moveLength = motion.magnitude;
-        }
+        public ControllerColliderHit(Collider collider, Vector3 point, Vector3 normal) { this.collider = collider; this.point = point; this.normal = normal; }
     }
 
     /// <summary>Velocities change by force and mode (torque uses mass as its inertia); nothing integrates them.</summary>
@@ -237,7 +221,7 @@ namespace UnityEngine
         public float mass = 1f;
         public bool useGravity = true, isKinematic;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
+        Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
 
         Vector3 Change(Vector3 f, ForceMode mode)
         {
@@ -287,7 +271,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Collision(Collider collider, params ContactPoint[] contacts) { this.collider = collider; this.contacts = contacts; }
     }
 }

@@ -134,8 +134,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
         public Vector2[] vertices { get; private set; }
         public Vector2[] uv { get; private set; }
         public ushort[] triangles { get; private set; }
@@ -143,7 +141,7 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            var s = new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            var s = new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
             float w = rect.width / pixelsPerUnit, h = rect.height / pixelsPerUnit, l = -pivot.x * w, b = -pivot.y * h;
             s.vertices = new[] { new Vector2(l, b), new Vector2(l, b + h), new Vector2(l + w, b + h), new Vector2(l + w, b) };
             float tw = texture != null && texture.width > 0 ? texture.width : rect.width, th = texture != null && texture.height > 0 ? texture.height : rect.height;
@@ -165,9 +163,6 @@ namespace UnityEngine
         }
         public int maxParticles = 1000;
         public Color startColor = Color.white;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
         public int GetParticles(Particle[] particles) { return 0; }
         public void SetParticles(Particle[] particles, int size) { }
     }

@@ -23,8 +23,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) { name = ""; this.format = format; Resize(width, height); }
         void Resize(int w, int h) { width = w; height = h; _pixels = new Color[w * h]; }
 
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length)); }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
             for (int y = 0; y < (int)source.height; y++)

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Transform and RectTransform, real hierarchy math.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +6,7 @@ namespace UnityEngine
     public enum Space { World = 0, Self = 1 }
 
     /// <summary>Position, rotation and scale in a parent/children hierarchy.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform par;
         internal List<Transform> kids = new List<Transform>();
@@ -44,7 +43,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 
         public Transform parent { get { return par; } set { SetParent(value, true); } }
         public void SetParent(Transform p) => SetParent(p, true);
@@ -67,12 +65,8 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0f ? a : a / b;
 
-        public Transform root { get { var t = this; while (!(t.par is null)) t = t.par; return t; } }
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
-        public int GetSiblingIndex() => par is null ? 0 : par.kids.IndexOf(this);
-        public void SetAsLastSibling() { if (!(par is null)) { par.kids.Remove(this); par.kids.Add(this); } }
-        public void SetAsFirstSibling() { if (!(par is null)) { par.kids.Remove(this); par.kids.Insert(0, this); } }
         /// <summary>A child by name, or a path "a/b" through children.</summary>
         public Transform Find(string n)
         {
@@ -86,7 +80,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 
         /// <summary>Swaps this transform for another (e.g. a RectTransform) keeping hierarchy and local values.</summary>
         internal void MoveTo(Transform n)
@@ -108,9 +101,5 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

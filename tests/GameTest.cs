@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of every test: a clean world, clean prefs in a fresh persistentDataPath, and the game's lazy
+/// singletons and static events cleared, since the game reads its prefs once per singleton.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataPath;
+
+    protected GameTest()
+    {
+        EngineHost.Reset();
+        foreach (var type in typeof(GameSettingsManager).Assembly.GetTypes())
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                if (!f.IsLiteral && !f.IsInitOnly && (f.Name == "_instance" || typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                    f.SetValue(null, null);
+        dataPath = Path.Combine(Path.GetTempPath(), "jellycat-tests", Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = dataPath;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        try { Directory.Delete(dataPath, true); } catch (IOException) { }
+    }
+
+    /// <summary>A new active object with the component, under the parent if given.</summary>
+    protected static T Make<T>(string name = null, Component parent = null) where T : Component
+    {
+        var go = new GameObject(name ?? typeof(T).Name);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    /// <summary>Runs frames of 1/60 s until the given seconds have passed.</summary>
+    protected static void Run(float seconds, float step = 1f / 60f)
+    {
+        for (float t = 0; t < seconds - 1e-4f; t += step) EngineHost.Frame(step);
+    }
+}

@@ -23,10 +23,11 @@ namespace UnityEngine
         /// <summary>Every Debug.Log line, OpenURL and Quit of this run (cleared by Reset).</summary>
         public static readonly List<string> Log = new List<string>();
 
-        /// <summary>Runs one frame of the given length (unscaled seconds).</summary>
+        /// <summary>Runs one frame of the given length (unscaled seconds); a scene load or destroys asked for between frames happen first.</summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
+            World.Flush();
             World.Starts();
             World.Each("FixedUpdate");
             World.Each("Update");
@@ -264,6 +265,11 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             foreach (var p in timed.ToArray()) if (Time.t + 1e-6 >= p.Key) { timed.Remove(p); Destroy(p.Value, 0f); }
+            Flush();
+        }
+        /// <summary>Runs a pending scene load and the pending destroys (also at the start of a frame, for calls made between frames).</summary>
+        internal static void Flush()
+        {
             SceneManager.LoadPending();
             while (pending.Count > 0)
             {

@@ -9,12 +9,13 @@ namespace UnityEngine
 {
     /// <summary>
     /// Copies an object tree: game scripts' serialized fields (public or [SerializeField]) as Unity would,
-    /// all fields of engine stand-in types; references into the tree are remapped to the copies.
+    /// all fields of the engine's own (UnityEngine.*) types; references into the tree are remapped to the copies.
     /// </summary>
     internal static class Cloner
     {
         const BindingFlags F = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        static readonly Assembly engine = typeof(Object).Assembly;
+        static readonly Assembly stubs = typeof(Object).Assembly;
+        static bool Engine(Type t) => t.Assembly == stubs && t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
 
         internal static T Instantiate<T>(T original, Transform parent, bool place, Vector3 pos, Quaternion rot) where T : Object
         {
@@ -73,7 +74,7 @@ namespace UnityEngine
             for (var t = s.GetType(); t != null && t != typeof(object); t = t.BaseType)
             {
                 if (t == typeof(Object) || t == typeof(Component) || t == typeof(MonoBehaviour)) continue;
-                bool all = t.Assembly == engine;
+                bool all = Engine(t);
                 foreach (var f in t.GetFields(F))
                 {
                     if (t == typeof(Transform) && (f.Name == "par" || f.Name == "kids")) continue;
@@ -91,7 +92,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && SerializableType(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
-            if (t.Assembly == engine) return !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t);
+            if (Engine(t)) return !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t);
             return t.IsClass && !t.IsAbstract && t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
         }
 
@@ -148,11 +149,11 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in (IDictionary)v) nd[Copy(e.Key, map, all)] = Copy(e.Value, map, all);
                 return nd;
             }
-            if (t.Assembly == engine || (!all && SerializableType(t)))
+            if (Engine(t) || (!all && SerializableType(t)))
             {
-                object n = t.Assembly == engine ? RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t, true);
+                object n = Engine(t) ? RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t, true);
                 map[v] = n;
-                if (t.Assembly == engine) for (var b = t; b != null && b != typeof(object); b = b.BaseType) foreach (var f in b.GetFields(F)) f.SetValue(n, Copy(f.GetValue(v), map, true));
+                if (Engine(t)) for (var b = t; b != null && b != typeof(object); b = b.BaseType) foreach (var f in b.GetFields(F)) f.SetValue(n, Copy(f.GetValue(v), map, true));
                 else CopyFields(v, n, map);
                 return n;
             }

@@ -48,6 +48,7 @@ namespace UnityEngine.UI
         public string text { get; set; } = "";
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : MonoBehaviour
     {
         public bool interactable { get; set; } = true;

@@ -7,8 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of every test: a clean world, clean prefs in a fresh persistentDataPath, and the game's lazy
-/// singletons and static events cleared, since the game reads its prefs once per singleton.
+/// Base of every test: a clean world, clean prefs in a fresh persistentDataPath, and the game's private
+/// statics (lazy singletons, static events, remembered views) cleared, since the game reads its prefs once per singleton.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -19,8 +19,9 @@ public abstract class GameTest : IDisposable
         EngineHost.Reset();
         foreach (var type in typeof(GameSettingsManager).Assembly.GetTypes())
             foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                if (!f.IsLiteral && !f.IsInitOnly && (f.Name == "_instance" || typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                    f.SetValue(null, null);
+                if (f.IsPrivate && !f.IsLiteral && !f.IsInitOnly)
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+        EngineHost.SceneBuilder = null;
         dataPath = Path.Combine(Path.GetTempPath(), "jellycat-tests", Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = dataPath;
     }

@@ -376,6 +376,8 @@ public class GameMenuBehaviour : Updater
         {
             _guiAnimator.enabled = true;
         }
+        // Shows the scheme just chosen in the controls tutorial.
+        UpdateControls();
     }
 
     void OnHideControls()
@@ -462,11 +464,11 @@ public class GameMenuBehaviour : Updater
         _isStarted = false;
 
         // On level 5 of chapter 5 or later, an unseen ending story raises OnGameEnd instead of
-        // loading a scene.
+        // loading a scene. Chapter 5's ending is saved as the last story, a DLC chapter's under its index.
         if (ChaptersController.Instance.CurrentChapterIndex >= 5 && LevelsController.Instance.CurrentLevelIndex == 5)
         {
-            if (!GameSettingsManager.Instance.IsLastStoryShown ||
-                !GameSettingsManager.Instance.IsEndDLCStoryShown(ChaptersController.Instance.CurrentChapterIndex))
+            if (!GameSettingsManager.Instance.IsLastStoryShown || (ChaptersController.Instance.CurrentChapterIndex > 5 &&
+                !GameSettingsManager.Instance.IsEndDLCStoryShown(ChaptersController.Instance.CurrentChapterIndex)))
             {
                 if (OnGameEnd != null) OnGameEnd();
                 return;

@@ -86,7 +86,7 @@ public class WorldHandle : Updater
         GameMenuBehaviour.ToTheRightCallback += RotateToRight;
         MushroomBehavior.OnMushroomEffect += OnMushroomFound;
 
-        UpdateManager.Instance.RegisterUpdater(this);
+        UpdateManager.Instance.RegisterUpdater(this, true);
     }     
 
     private void OnDisable()
@@ -95,7 +95,7 @@ public class WorldHandle : Updater
         GameMenuBehaviour.ToTheRightCallback -= RotateToRight;
         MushroomBehavior.OnMushroomEffect -= OnMushroomFound;
 
-        UpdateManager.Instance.UnregisterUpdater(this);
+        UpdateManager.Instance.UnregisterUpdater(this, true);
     }
 
     private void OnMushroomFound(bool value)

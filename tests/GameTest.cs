@@ -16,12 +16,9 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
-        EngineHost.Reset();
-        foreach (var type in typeof(GameSettingsManager).Assembly.GetTypes())
-            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                if (f.IsPrivate && !f.IsLiteral && !f.IsInitOnly)
-                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+        Restart();
         EngineHost.SceneBuilder = null;
+        EngineHost.Scenes = new string[0];
         dataPath = Path.Combine(Path.GetTempPath(), "jellycat-tests", Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = dataPath;
     }
@@ -30,6 +27,16 @@ public abstract class GameTest : IDisposable
     {
         EngineHost.Reset();
         try { Directory.Delete(dataPath, true); } catch (IOException) { }
+    }
+
+    /// <summary>As a restart of the app: the world and the game's private statics go, saved prefs stay.</summary>
+    protected static void Restart()
+    {
+        EngineHost.Reset();
+        foreach (var type in typeof(GameSettingsManager).Assembly.GetTypes())
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                if (f.IsPrivate && !f.IsLiteral && !f.IsInitOnly)
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
     }
 
     /// <summary>A new active object with the component, under the parent if given.</summary>

@@ -13,8 +13,6 @@ using Cat = CharacterSelectController.CharacterType;
 /// <summary>Issue 7, jobs 7-12: photo feed, achievements, options, about us, loading screens, rate us.</summary>
 public class MenuExtrasTests : GameTest
 {
-    public MenuExtrasTests() { EngineHost.SceneBuilder = null; }
-
     static GameObject Go(string name, Component parent = null, bool active = true)
     {
         var g = new GameObject(name);
@@ -428,7 +426,6 @@ public class MenuExtrasTests : GameTest
         Assert.Equal(fromMenuAfter, GameSettingsManager.IsStoryLoadedFromMainMenu);
         Run(0.6f);
         Assert.Equal(next, SceneManager.GetActiveScene().name);
-        GameSettingsManager.IsStoryLoadedFromMainMenu = false;
     }
 
     /// <summary>The level scene's HUD (GameMenuBehaviour with its canvas, animator and camera test) and StatisticsManager.</summary>

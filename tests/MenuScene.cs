@@ -42,13 +42,6 @@ public class MenuScene
     public static readonly Color mainColor = Color.gray, instagramColor = Color.blue, characterColor = Color.yellow,
         friendsColor = Color.green, achievementsColor = new Color(1, 0, 1, 1);
 
-    /// <summary>The game keeps these statics across scene loads; a test that starts afresh clears them.</summary>
-    public static void ClearStatics()
-    {
-        typeof(MainMenuManager).GetField("_returnView", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        GameSettingsManager.IsStoryLoadedFromMainMenu = false;
-    }
-
     public MenuScene()
     {
         var camera = Node<Camera>("Main Camera");
@@ -66,14 +59,11 @@ public class MenuScene
         images.images = backgroundImages;
         background.backgroundImages = new[] { images };
         background.particleSystems = new AnimateParticles[0];
-        background.mainMenuColors = Colors(mainColor);
-        background.instagramColors = Colors(instagramColor);
-        background.characterSelectColors = Colors(characterColor);
-        background.friendsColors = Colors(friendsColor);
+        background.mainMenuColors = Colors(mainColor); background.instagramColors = Colors(instagramColor);
+        background.characterSelectColors = Colors(characterColor); background.friendsColors = Colors(friendsColor);
         background.achievementsColors = Colors(achievementsColor);
         background.chaptersColorsInfo = new List<ChapterColorInfo>();
-        for (int c = 1; c <= 7; c++)
-            background.chaptersColorsInfo.Add(new ChapterColorInfo { chapterID = (ChapterID)c, colorInfo = Colors(new Color(c / 10f, 0, 0)) });
+        for (int c = 1; c <= 7; c++) background.chaptersColorsInfo.Add(new ChapterColorInfo { chapterID = (ChapterID)c, colorInfo = Colors(new Color(c / 10f, 0, 0)) });
 
         dialogs = Node<ConfirmationDialogsManager>("Dialogs", ui);
         dialogs.dialogsAnimator = Node<Animator>("dialogs", dialogs);
@@ -95,17 +85,15 @@ public class MenuScene
             typeof(MainMenuManager).GetField(n).SetValue(menu, view.gameObject);
         }
         menu.defaultView = menu.mainMenuView;
-        menu.playButton = Node<RectTransform>("playButton", menu);
-        menu.catBack = Node<RectTransform>("catBack", menu);
-        menu.missionsParent = Node<RectTransform>("missions", menu);
-        menu.additionalButtons = Node<RectTransform>("additionalButtons", menu);
-        foreach (var r in new[] { menu.playButton, menu.catBack, menu.missionsParent, menu.additionalButtons }) r.gameObject.AddComponent<Animator>();
+        menu.playButton = Node<Animator>("playButton", menu).GetComponent<RectTransform>();
+        menu.catBack = Node<Animator>("catBack", menu).GetComponent<RectTransform>();
+        menu.missionsParent = Node<Animator>("missions", menu).GetComponent<RectTransform>();
+        menu.additionalButtons = Node<Animator>("additionalButtons", menu).GetComponent<RectTransform>();
         playButton = menu.playButton.gameObject.AddComponent<Button>();
         playButton.onClick.AddPersistentListener(menu.PlayLevel);
         missions = menu.missionsParent.gameObject.AddComponent<MissionsUI>();
         missions.missionsText = new[] { Node<Text>("mission1", missions), Node<Text>("mission2", missions) };
-        menu.animatedBackground = background;
-        menu.confirmationManager = dialogs;
+        menu.animatedBackground = background; menu.confirmationManager = dialogs;
 
         mainMenuUI = menu.mainMenuView.AddComponent<MainMenuUI>();
         mainMenuUI.instagramNotification = Node<RectTransform>("instagramNotification", mainMenuUI).gameObject;
@@ -121,9 +109,7 @@ public class MenuScene
         {
             var ch = Node<ChapterUI>("chapter" + (c + 1), chapterContent);
             ch.GetComponent<RectTransform>().anchoredPosition = new Vector2(600 * c, 0);
-            ch.chapterIndex = (ChapterID)(c + 1);
-            ch.chapterName = "Chapter " + (c + 1);
-            ch.starsToUnlock = c == 5 ? 60 : 0;
+            ch.chapterIndex = (ChapterID)(c + 1); ch.chapterName = "Chapter " + (c + 1); ch.starsToUnlock = c == 5 ? 60 : 0;
             ch.baseAnimator = Node<Animator>("base", ch);
             ch.lockedRect = Node<RectTransform>("locked", ch);
             ch.starsCount = Node<Text>("stars", ch);
@@ -133,15 +119,13 @@ public class MenuScene
             ch.gameObject.AddComponent<Button>().onClick.AddPersistentListener(() => menu.ShowLevelSelect(chapter));
             chapters[c] = ch;
 
-            ch.levelsParent = Node<LevelSelectorUI>("levels" + (c + 1), menu);
-            ch.levelsParent.gameObject.AddComponent<Animator>();
+            ch.levelsParent = Node<Animator>("levels" + (c + 1), menu).gameObject.AddComponent<LevelSelectorUI>();
             ch.levelsParent.gameObject.SetActive(false);
             levels[c] = new LevelUI[5];
             for (int l = 0; l < 5; l++)
             {
                 var lv = Node<LevelUI>("level" + (l + 1), ch.levelsParent);
-                lv.transform.position = new Vector3(200 * (l + 1), 0, 0);
-                lv.lvlIndex = l + 1;
+                lv.transform.position = new Vector3(200 * (l + 1), 0, 0); lv.lvlIndex = l + 1;
                 lv.lockedImage = Node<Image>("locked", lv);
                 lv.unlockedImage = Node<Image>("unlocked", lv);
                 lv.starParent = Node<RectTransform>("stars", lv);
@@ -178,14 +162,12 @@ public class MenuScene
         {
             var cat = Node<CharacterUI>(types[i].ToString(), catContent);
             cat.GetComponent<RectTransform>().anchoredPosition = new Vector2(400 * i, 0);
-            cat.characterType = types[i];
-            cat.checkChapterID = i >= 1 && i <= 4 ? (ChapterID)i : ChapterID.NONE;
+            cat.characterType = types[i]; cat.checkChapterID = i >= 1 && i <= 4 ? (ChapterID)i : ChapterID.NONE;
             cat.unlockedCharacter = Node<Button>("unlocked", cat).gameObject;
             cat.lockedCharacter = Node<Button>("locked", cat).gameObject;
             cat.glowImage = Node<Image>("glow", cat).gameObject;
             cat.selectedText = Node<Text>("selected", cat).gameObject.AddComponent<LocalizedText>();
-            cat.selectStateImage = Node<Image>("state", cat);
-            cat.isSelectedColor = Color.green;
+            cat.selectStateImage = Node<Image>("state", cat); cat.isSelectedColor = Color.green;
             cat.catAnimator = Node<Animator>("cat", cat);
             var c = cat;
             cat.unlockedCharacter.GetComponent<Button>().onClick.AddPersistentListener(() => characterSelector.SelectCharacter(c));
@@ -205,14 +187,12 @@ public class MenuScene
             if (f == MyFriendsManager.FriendType.NONE) continue;
             var fr = Node<FriendUI>(f.ToString(), friendContent);
             fr.GetComponent<RectTransform>().anchoredPosition = new Vector2(500 * (friends.Count + 1), 0);
-            fr.friendType = f;
-            fr.friendName = f.ToString().ToLower();
+            fr.friendType = f; fr.friendName = f.ToString().ToLower();
             fr.unlockedCharacter = Node<Button>("unlocked", fr).gameObject;
             fr.lockedCharacter = Node<Button>("locked", fr).gameObject;
             fr.glowImage = Node<Image>("glow", fr).gameObject;
             fr.friendSprite = Node<Image>("sprite", fr);
-            var tex = new Texture2D(64, 48) { name = f.ToString() };
-            fr.friendSprite.sprite = Sprite.Create(tex, new Rect(0, 0, 64, 48), new Vector2(0.5f, 0.5f));
+            fr.friendSprite.sprite = Sprite.Create(new Texture2D(64, 48), new Rect(0, 0, 64, 48), new Vector2(0.5f, 0.5f));
             friends.Add(fr);
         }
     }

@@ -20,7 +20,7 @@ var roots = new List<GameObject>();
 MainMenuManager menu = null;
 
 string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(home == "" ? Path.GetTempPath() : home, "JellyCat");
+Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(home == "" ? Path.GetTempPath() : home, "CatGame");
 Console.WriteLine("progress folder: " + Application.persistentDataPath);
 EngineHost.SceneBuilder = Build;
 // The animator controllers' transitions: a Hide trigger plays Hide; an animator switched off starts again from Idle.
@@ -387,7 +387,7 @@ void Build(string scene)
 
     var about = m.aboutUsView.AddComponent<AboutUs>();
     about.facebookURL = "https://facebook.com/"; about.twitterURL = "https://twitter.com/";
-    about.instagramURL = "https://instagram.com/"; about.webSiteURL = "https://jellycat.example/";
+    about.instagramURL = "https://instagram.com/"; about.webSiteURL = "https://example.com/";
     Open();
 }
 

@@ -19,7 +19,7 @@ public abstract class GameTest : IDisposable
         Restart();
         EngineHost.SceneBuilder = null;
         EngineHost.Scenes = new string[0];
-        dataPath = Path.Combine(Path.GetTempPath(), "jellycat-tests", Guid.NewGuid().ToString("N"));
+        dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = dataPath;
     }
 

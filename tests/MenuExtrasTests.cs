@@ -79,7 +79,7 @@ public class MenuExtrasTests : GameTest
         var content = feed.scrollRect.content;
         Assert.Equal(3, content.childCount);
         var shot = content.GetChild(1).GetComponent<ScreenshotProperties>();
-        Assert.Equal(("LEVEL 13", "#jellycat #levelcomplete", 4), (shot.screenshotName.text, shot.screenshotDescription.text, shot.image.texture.width));
+        Assert.Equal(("LEVEL 13", "#cat #levelcomplete", 4), (shot.screenshotName.text, shot.screenshotDescription.text, shot.image.texture.width));
         var beach = content.GetChild(2).GetComponent<ScreenshotProperties>();
         Assert.Equal(("BEACH_NAME", "beach_tags"), (beach.screenshotName.text, beach.screenshotDescription.text));
         Run(0.05f);
@@ -114,7 +114,7 @@ public class MenuExtrasTests : GameTest
         Assert.True(Logged("[Alert] Succeded!"));
         Assert.Single(Directory.GetFiles(UM_Camera.GalleryPath));
         shot.ShareImage();
-        Assert.True(Logged("[Share] New Photo: Jelly Cat: LEVEL 13"));
+        Assert.True(Logged("[Share] New Photo: My cat: LEVEL 13"));
     }
 
     [Fact]

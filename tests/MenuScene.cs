@@ -152,7 +152,7 @@ public class MenuScene
 
         // Characters: one per CharacterType, SUSHI_CAT..BLACK_CAT unlocked by 13 stars in chapters 1..4.
         characterSelector = menu.characterView.AddComponent<CharacterSelectorUI>();
-        characterSelector.facebookURL = "https://www.facebook.com/jellycat";
+        characterSelector.facebookURL = "https://www.facebook.com/example";
         var catContent = Scroll(menu.characterView, out characterScroll);
         var types = (CharacterSelectController.CharacterType[])Enum.GetValues(typeof(CharacterSelectController.CharacterType));
         characters = new CharacterUI[types.Length];

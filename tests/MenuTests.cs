@@ -412,7 +412,7 @@ public class MenuTests : GameTest
         Assert.False(rabbit.glowImage.activeSelf);
         Assert.False(Friends.IsAnyFriendNew);
         rabbit.ShareImage();
-        Assert.Contains("[Share] New Photo: Jelly Cat: RABBIT" + Environment.NewLine + "#jellycat #dumplings [image 64x48]", EngineHost.Log);
+        Assert.Contains("[Share] New Photo: My cat: RABBIT" + Environment.NewLine + "#cat #dumplings [image 64x48]", EngineHost.Log);
 
         s.Go(s.menu.ShowCatstagram);
         s.Go(s.menu.ShowMainMenu);

@@ -7,8 +7,7 @@ using UnityEngine;
 public class UM_ImageSaveResult
 {
     public readonly bool IsSucceeded;
-    public readonly string Path;
-    public UM_ImageSaveResult(bool succeeded, string path) { IsSucceeded = succeeded; Path = path; }
+    public UM_ImageSaveResult(bool succeeded) { IsSucceeded = succeeded; }
     public bool IsFailed { get { return !IsSucceeded; } }
 }
 
@@ -29,12 +28,12 @@ public class UM_Camera : Singleton<UM_Camera>
             Directory.CreateDirectory(GalleryPath);
             string path = System.IO.Path.Combine(GalleryPath, "Photo_" + (Directory.GetFiles(GalleryPath).Length + 1) + ".png");
             File.WriteAllBytes(path, texture.EncodeToPNG());
-            result = new UM_ImageSaveResult(true, path);
+            result = new UM_ImageSaveResult(true);
         }
         catch (Exception e)
         {
             Debug.Log("[Gallery] Save failed: " + e.Message);
-            result = new UM_ImageSaveResult(false, null);
+            result = new UM_ImageSaveResult(false);
         }
         if (OnImageSaved != null) OnImageSaved(result);
     }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, PingPong = 4 }
 
     /// A key: time, value and the slopes into and out of it.
     public struct Keyframe
@@ -24,7 +24,6 @@ namespace UnityEngine
             get => (Keyframe[])_keys.Clone();
             set { _keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time)); }
         }
-        public int length => _keys.Length;
         public float Evaluate(float time)
         {
             if (_keys.Length == 0) return 0f;

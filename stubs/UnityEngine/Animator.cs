@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorUpdateMode { Normal = 0, UnscaledTime = 2 }
 
     public struct AnimatorStateInfo
     {
@@ -48,26 +48,17 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => parameters[id] = true;
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => parameters[id] = false;
-        public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
+        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
         public void SetBool(int id, bool value) => parameters[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
-        public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => parameters[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => parameters[id] = value;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => parameters.TryGetValue(id, out var v) && v is int i ? i : 0;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => SetState(stateName);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            foreach (var s in states.Values) if (StringToHash(s.name) == stateNameHash) { SetState(s.name); return; }
-        }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(current);
         AnimatorStateInfo Info(State s) => s == null ? new AnimatorStateInfo { length = 1f } : new AnimatorStateInfo

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SystemLanguage { English = 10, Russian = 30, Unknown = 42 }
+    public enum SystemLanguage { English = 10, Russian = 30 }
 
     /// <summary>App state; persistentDataPath is a real folder the host may point elsewhere.</summary>
     public static class Application
@@ -25,7 +25,6 @@ namespace UnityEngine
         public static void Quit() => Debug.Log("Application.Quit");
         public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
         public static void LoadLevel(int index) => SceneManager.LoadScene(index);
-        public static void LoadLevel(string name) => SceneManager.LoadScene(name);
         internal static void Clear() { targetFrameRate = -1; systemLanguage = SystemLanguage.English; }
     }
 
@@ -79,11 +78,8 @@ namespace UnityEngine
             Console.WriteLine(s);
         }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception exception) => Write("Exception: ", exception);
     }
 
@@ -121,7 +117,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => next = sceneName;
         public static void LoadScene(int sceneBuildIndex) => next = NameOf(sceneBuildIndex);
         public static AsyncOperation LoadSceneAsync(string sceneName) { LoadScene(sceneName); var op = new AsyncOperation(); ops.Add(op); return op; }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex));
         static string NameOf(int i) => i >= 0 && i < EngineHost.Scenes.Length ? EngineHost.Scenes[i] : i.ToString();
 
         internal static void LoadPending()

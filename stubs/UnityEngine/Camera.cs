@@ -3,25 +3,20 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
+    public enum TransparencySortMode { Default, Orthographic = 2 }
 
-    /// <summary>Screen size: 1280x720 until the host calls SetResolution; back to that on EngineHost.Reset.</summary>
+    /// <summary>Screen size: 1280x720.</summary>
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        static Screen() { EngineHost.Resetting += () => SetResolution(1280, 720, false); }
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
+        public static int width => 1280;
+        public static int height => 720;
     }
 
-    /// <summary>A camera looking along its transform's forward; projection math from the Screen size.</summary>
+    /// <summary>A perspective camera looking along its transform's forward; projection math from the Screen size.</summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
-        public bool orthographic;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
         public TransparencySortMode transparencySortMode;
-        float _aspect;
-        public float aspect { get { return _aspect > 0f ? _aspect : (float)Screen.width / Screen.height; } set { _aspect = value; } }
 
         public static Camera main
         {
@@ -33,23 +28,20 @@ namespace UnityEngine
             }
         }
 
-        // Half size of the view at distance 1 (perspective) or in world units (orthographic).
-        Vector2 Half { get { float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); return new Vector2(h * aspect, h); } }
+        // Half size of the view at distance 1.
+        Vector2 Half { get { float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); return new Vector2(h * Screen.width / Screen.height, h); } }
         Vector2 Ndc(Vector3 p) { return new Vector2(p.x / Screen.width * 2f - 1f, p.y / Screen.height * 2f - 1f); }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             Vector2 n = Ndc(p), h = Half;
-            float s = orthographic ? 1f : p.z;
-            return transform.position + transform.rotation * new Vector3(n.x * h.x * s, n.y * h.y * s, p.z);
+            return transform.position + transform.rotation * new Vector3(n.x * h.x * p.z, n.y * h.y * p.z, p.z);
         }
 
         public Ray ScreenPointToRay(Vector3 p)
         {
             Vector2 n = Ndc(p), h = Half;
             Quaternion r = transform.rotation;
-            if (orthographic)
-                return new Ray(transform.position + r * new Vector3(n.x * h.x, n.y * h.y, nearClipPlane), r * Vector3.forward);
             Vector3 d = new Vector3(n.x * h.x, n.y * h.y, 1f);
             return new Ray(transform.position + r * (d * nearClipPlane), r * d);
         }
@@ -62,20 +54,10 @@ namespace UnityEngine
             Vector2 h = Half;
             Vector3 fwd = r * Vector3.forward;
             var planes = new Plane[6];
-            if (orthographic)
-            {
-                planes[0] = new Plane(r * Vector3.right, pos + r * new Vector3(-h.x, 0, 0));
-                planes[1] = new Plane(r * Vector3.left, pos + r * new Vector3(h.x, 0, 0));
-                planes[2] = new Plane(r * Vector3.up, pos + r * new Vector3(0, -h.y, 0));
-                planes[3] = new Plane(r * Vector3.down, pos + r * new Vector3(0, h.y, 0));
-            }
-            else
-            {
-                planes[0] = new Plane(r * new Vector3(1, 0, h.x).normalized, pos);
-                planes[1] = new Plane(r * new Vector3(-1, 0, h.x).normalized, pos);
-                planes[2] = new Plane(r * new Vector3(0, 1, h.y).normalized, pos);
-                planes[3] = new Plane(r * new Vector3(0, -1, h.y).normalized, pos);
-            }
+            planes[0] = new Plane(r * new Vector3(1, 0, h.x).normalized, pos);
+            planes[1] = new Plane(r * new Vector3(-1, 0, h.x).normalized, pos);
+            planes[2] = new Plane(r * new Vector3(0, 1, h.y).normalized, pos);
+            planes[3] = new Plane(r * new Vector3(0, -1, h.y).normalized, pos);
             planes[4] = new Plane(fwd, pos + fwd * nearClipPlane);
             planes[5] = new Plane(-fwd, pos + fwd * farClipPlane);
             return planes;

@@ -75,7 +75,6 @@ namespace UnityEngine
     {
         internal static double t, ut;
         public static float time => (float)t;
-        public static float unscaledTime => (float)ut;
         public static float realtimeSinceStartup => (float)ut;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
@@ -129,7 +128,7 @@ namespace UnityEngine
     /// <summary>Waits in unscaled time.</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
-        public float waitTime { get; set; }
+        readonly float waitTime;
         double end = -1;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting

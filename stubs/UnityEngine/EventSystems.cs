@@ -20,26 +20,20 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Host: what IsPointerOverGameObject() returns (a pointer over UI).</summary>
         public bool pointerOverGameObject;
-        public GameObject currentSelectedGameObject { get; private set; }
 
         void OnEnable() { live.Remove(this); live.Add(this); }
         void OnDisable() { live.Remove(this); }
 
         public bool IsPointerOverGameObject() { return pointerOverGameObject; }
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
     }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
     }
 
     public interface IEventSystemHandler { }

@@ -7,7 +7,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
+    public enum UnityEventCallState { Off = 0, RuntimeOnly = 2 }
 
     /// <summary>Persistent listeners (as set in the inspector, switched by SetPersistentListenerState) run before runtime ones.</summary>
     public abstract class UnityEventBase
@@ -45,8 +45,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { AddRuntime(call); }
         public void RemoveListener(UnityAction<T0> call) { RemoveRuntime(call); }
-        /// <summary>Host: adds a persistent listener as the inspector would (state RuntimeOnly).</summary>
-        public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call); }
         public void Invoke(T0 arg0) { foreach (var c in Calls()) ((UnityAction<T0>)c)(arg0); }
     }
 }

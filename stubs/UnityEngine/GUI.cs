@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleCenter = 4 }
 
     public class GUIStyle
     {
@@ -37,9 +37,7 @@ namespace UnityEngine
         public static void Click(string text) { _clicks.Add(text); }
 
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return _clicks.Remove(text); }
-        public static bool Button(string text, params GUILayoutOption[] options) { return _clicks.Remove(text); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(string text, params GUILayoutOption[] options) { }
         public static void BeginArea(Rect screenRect) { }
         public static void EndArea() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }

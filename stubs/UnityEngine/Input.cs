@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum KeyCode { None = 0, Escape = 27 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began }
 
     public struct Touch
     {
@@ -13,34 +13,31 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Host setters: PressKey (down and held for the coming frame; held on with hold=true until ReleaseKey),
+    /// Host setters: PressKey (down and held for the coming frame),
     /// SetAxis (kept until changed), SetTouches (the coming frame only), acceleration (kept).
     /// </summary>
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), kept = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touchList = new Touch[0];
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static Touch[] touches => (Touch[])touchList.Clone();
         public static int touchCount => touchList.Length;
         public static Vector3 acceleration { get; set; }
 
-        public static void PressKey(KeyCode key, bool hold = false) { down.Add(key); held.Add(key); if (hold) kept.Add(key); }
-        public static void ReleaseKey(KeyCode key) { if (held.Remove(key)) up.Add(key); kept.Remove(key); }
+        public static void PressKey(KeyCode key) { down.Add(key); held.Add(key); }
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
         public static void SetTouches(params Touch[] t) => touchList = t ?? new Touch[0];
 
         internal static void EndFrame()
         {
-            down.Clear(); up.Clear();
-            foreach (var k in new List<KeyCode>(held)) if (!kept.Contains(k)) { held.Remove(k); up.Add(k); }
+            down.Clear(); held.Clear();
             touchList = new Touch[0];
         }
-        internal static void Clear() { held.Clear(); down.Clear(); up.Clear(); kept.Clear(); axes.Clear(); touchList = new Touch[0]; acceleration = default(Vector3); }
+        internal static void Clear() { held.Clear(); down.Clear(); axes.Clear(); touchList = new Touch[0]; acceleration = default(Vector3); }
     }
 }

@@ -23,9 +23,7 @@ namespace UnityEngine
         /// <summary>Destroys at the end of the frame, or t seconds (scaled) later.</summary>
         public static void Destroy(Object obj, float t = 0f) => World.Destroy(obj, t);
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Instantiate(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Cloner.Instantiate(original, parent, true, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -53,7 +51,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type t) => go.GetComponent(t);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
@@ -110,7 +107,6 @@ namespace UnityEngine
         {
             foreach (var c in World.coroutines.ToArray()) if (c.owner == this && c.root == routine) World.Finish(c);
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) World.Finish(routine); }
         public void StopAllCoroutines()
         {
             foreach (var c in World.coroutines.ToArray()) if (ReferenceEquals(c.owner, this)) World.Finish(c);
@@ -130,7 +126,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         public GameObject(string name, params Type[] components) : this(name, true) { foreach (var t in components) AddComponent(t); }
         internal GameObject(string name, bool withTransform)
@@ -183,8 +178,7 @@ namespace UnityEngine
                 return nt;
             }
             foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (r != null && !r.IsAbstract && !r.IsInterface && GetComponent(r) == null) AddComponent(r);
+                if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && !rc.m_Type0.IsInterface && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(t, true);
             c.go = this;
             comps.Add(c);
@@ -194,7 +188,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default(T); }
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
-        public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (c is T t) l.Add(t); return l.ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             var l = new List<T>(); Collect(l, includeInactive, true); return l.Count > 0 ? l[0] : default(T);
@@ -243,9 +236,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    [Flags] public enum CollisionFlags { None = 0, Above = 2, Below = 4 }
 
     /// <summary>Raycasts against the shapes of active, enabled colliders (triggers too, as Unity's default); gravity goes back to default on EngineHost.Reset.</summary>
     public static class Physics
@@ -67,12 +67,10 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public class PhysicMaterial : Object
     {
-        public float bounciness;
         public PhysicMaterial() : this("") { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -91,14 +89,13 @@ namespace UnityEngine
                 if (!_instanced)
                 {
                     var m = _material;
-                    _material = m == null ? new PhysicMaterial() : new PhysicMaterial(m.name + " (Instance)") { bounciness = m.bounciness };
+                    _material = m == null ? new PhysicMaterial() : new PhysicMaterial(m.name + " (Instance)");
                     _instanced = true;
                 }
                 return _material;
             }
             set { _material = value; _instanced = true; }
         }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
         // Distance and normal where a ray (unit direction) enters this shape; the world box by default.
@@ -176,8 +173,6 @@ namespace UnityEngine
     {
         public float radius = 0.5f, height = 2f, skinWidth = 0.08f;
         public Vector3 center;
-        public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
         float Half { get { return Math.Max(height * 0.5f, radius); } }
         public override Bounds bounds
         {
@@ -197,10 +192,8 @@ namespace UnityEngine
             }
             else pos.y += dy;
             transform.position = pos;
-            isGrounded = flags == CollisionFlags.Below;
-            velocity = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
             if (flags != CollisionFlags.None)
-                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit(hit.collider, hit.point, hit.normal));
+                gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit(hit.collider, hit.point));
             return flags;
         }
     }
@@ -209,9 +202,8 @@ namespace UnityEngine
     {
         public Collider collider { get; private set; }
         public Vector3 point { get; private set; }
-        public Vector3 normal { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public ControllerColliderHit(Collider collider, Vector3 point, Vector3 normal) { this.collider = collider; this.point = point; this.normal = normal; }
+        public ControllerColliderHit(Collider collider, Vector3 point) { this.collider = collider; this.point = point; }
     }
 
     /// <summary>Velocities change by force and mode (torque uses mass as its inertia); nothing integrates them.</summary>
@@ -221,7 +213,6 @@ namespace UnityEngine
         public float mass = 1f;
         public bool useGravity = true, isKinematic;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
 
         Vector3 Change(Vector3 f, ForceMode mode)
         {
@@ -239,7 +230,7 @@ namespace UnityEngine
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
             AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+            AddTorque(Vector3.Cross(position - (transform.position + transform.rotation * centerOfMass), force), mode);
         }
     }
 
@@ -248,13 +239,10 @@ namespace UnityEngine
         public bool isKinematic;
     }
 
-    public class Joint : Component
+    public class HingeJoint : Component
     {
-        public Rigidbody connectedBody;
         public Vector3 anchor, connectedAnchor;
     }
-
-    public class HingeJoint : Joint { }
 
     public struct ContactPoint
     {
@@ -268,7 +256,6 @@ namespace UnityEngine
     {
         public Collider collider { get; private set; }
         public ContactPoint[] contacts { get; private set; }
-        public Vector3 relativeVelocity { get; set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
         public Collision(Collider collider, params ContactPoint[] contacts) { this.collider = collider; this.contacts = contacts; }

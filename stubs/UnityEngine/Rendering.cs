@@ -7,7 +7,6 @@ namespace UnityEngine
     /// <summary>Bounds from the MeshFilter's mesh (or the sprite) through the transform; materials as Unity hands them out.</summary>
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material[] _materials = new Material[0];
         bool _instanced;
 
@@ -34,7 +33,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
         internal override Bounds LocalBounds(out bool has) { has = sprite != null; return has ? sprite.bounds : default(Bounds); }
     }
 
@@ -45,11 +43,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
         public Color color = Color.white;
         public Texture mainTexture;
-        public Material(Shader shader) { this.shader = shader; name = ""; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        public Material(Shader shader) { name = ""; }
+        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
     }
 
     public struct CombineInstance
@@ -133,7 +130,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
         public Vector2[] vertices { get; private set; }
         public Vector2[] uv { get; private set; }
         public ushort[] triangles { get; private set; }
@@ -141,7 +137,7 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            var s = new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+            var s = new Sprite { texture = texture, name = texture != null ? texture.name : "" };
             float w = rect.width / pixelsPerUnit, h = rect.height / pixelsPerUnit, l = -pivot.x * w, b = -pivot.y * h;
             s.vertices = new[] { new Vector2(l, b), new Vector2(l, b + h), new Vector2(l + w, b + h), new Vector2(l + w, b) };
             float tw = texture != null && texture.width > 0 ? texture.width : rect.width, th = texture != null && texture.height > 0 ? texture.height : rect.height;
@@ -159,7 +155,6 @@ namespace UnityEngine
         public struct Particle
         {
             public Color startColor;
-            public Color color { get { return startColor; } set { startColor = value; } }
         }
         public int maxParticles = 1000;
         public Color startColor = Color.white;

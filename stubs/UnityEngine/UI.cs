@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1 }
 
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
@@ -82,13 +82,12 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>Dragging moves content by the pointer's travel since the drag began, on the enabled axes. No inertia: velocity is plain state.</summary>
+    /// <summary>Dragging moves content by the pointer's travel since the drag began. No inertia: velocity is plain state.</summary>
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public RectTransform content { get; set; }
         public Vector2 velocity { get; set; }
-        public bool horizontal = true, vertical = true;
         Vector2 pointerStart, contentStart;
 
         public virtual void OnBeginDrag(PointerEventData eventData)
@@ -100,8 +99,7 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (content == null) return;
-            Vector2 p = contentStart + (eventData.position - pointerStart), old = content.anchoredPosition;
-            content.anchoredPosition = new Vector2(horizontal ? p.x : old.x, vertical ? p.y : old.y);
+            content.anchoredPosition = contentStart + (eventData.position - pointerStart);
         }
 
         public virtual void OnEndDrag(PointerEventData eventData) { }

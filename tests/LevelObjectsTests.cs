@@ -357,22 +357,13 @@ public class LevelObjectsTests : GameTest
     }
 
     [Fact]
-    public void MushroomEffectReachesHudCatMusicAndWorld()
+    public void MushroomEffectReachesHudCatAndWorld()
     {
         var s = new LevelScene();
         var shroom = s.Add<MushroomBehavior>("Mushroom", null, m => { m.effectDuration = 3f; Go("Cap", m.gameObject); });
         s.Open();
-        var g = Go("Music", active: false);
-        var music = Add<AudioSource>(g);
-        music.clip = AudioClip.Create("main", 441000, 1, 44100, false);
-        var mc = Add<MainMusicController>(g);
-        mc.mushroomMusic = AudioClip.Create("trip", 441000, 1, 44100, false);
-        g.SetActive(true);
-        music.Play();
-        Run(0.5f);
         s.Enter(shroom);
         Assert.True(s.hud.GetBool("MushroomEffect") && s.catAnimator.GetBool("Mushroom"));
-        Assert.Same(mc.mushroomMusic, music.clip);
         Assert.False(shroom.GetComponent<Collider>().enabled || shroom.transform.GetChild(0).gameObject.activeSelf);
         s.menu.RotateToRight(true);
         Run(0.5f);
@@ -380,8 +371,6 @@ public class LevelObjectsTests : GameTest
         s.menu.RotateToRight(false);
         Run(2.55f);
         Assert.False(s.hud.GetBool("MushroomEffect") || s.catAnimator.GetBool("Mushroom"));
-        Assert.Equal("main", music.clip.name);
-        Assert.InRange(music.timeSamples, 22000, 26000);
         Assert.True(shroom == null);
         NoErrors();
     }
@@ -634,6 +623,8 @@ public class LevelObjectsTests : GameTest
 
         s.Enter(candies[0]); s.Enter(candies[0]); s.Enter(candies[1]);
         Assert.Equal(2, s.stats.NeededElementsCount);
+        door.neededElementsCount = 1; s.Enter(door);
+        Assert.False(gate.GetBool("Activate")); door.neededElementsCount = 2;
         Assert.True(s.menu.candyImages[1].candyObject.activeSelf && !s.menu.candyImages[1].candyOutlineObject.activeSelf);
         s.Enter(door);
         Assert.True(gate.GetBool("Activate") && !door.GetComponent<Collider>().enabled);

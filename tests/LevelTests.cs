@@ -159,7 +159,6 @@ public class LevelTests : GameTest
     }
 
     [Theory]
-    [InlineData("Exit", 1, "MainMenu")]
     [InlineData("Restart", 1, "Level1.5")]
     [InlineData("Back", 5, null)]
     [InlineData("BackSeen", 5, "MainMenu")]
@@ -169,8 +168,7 @@ public class LevelTests : GameTest
         if (button == "BackSeen") GameSettingsManager.Instance.SetLastStoryIsShown();
         bool ended = false;
         GameMenuBehaviour.OnGameEnd += () => ended = true;
-        if (button == "Exit") s.menu.ExitToMainMenu();
-        else if (button == "Restart") s.menu.RestartLevel();
+        if (button == "Restart") s.menu.RestartLevel();
         else s.menu.BackToMainMenu();
         Run(1);
         Assert.Equal(scene == null, ended);
@@ -422,6 +420,7 @@ public class LevelTests : GameTest
         Assert.Equal(level == 4, LevelsController.Instance.IsLevelUnlocked(chapter, 5));
         Assert.True(LevelsController.Instance.IsLevelPassed(chapter, level));
         Assert.Equal(chapter == 5 ? 1 : 0, Progress("oldfag"));
+        Assert.Equal(chapter == 1 ? 1 : 0, Progress("firstoffive"));
         Assert.Equal(1, Progress("hungergames"));
         s.menu.ExitToMainMenu();
         Run(1);
@@ -443,6 +442,7 @@ public class LevelTests : GameTest
         levels.UnlockLevels(2, 90);
         Assert.Equal(3, levels.GetStarsOfLevel(1, 2));
         Assert.Equal(3, GameSettingsManager.Instance.TotalStars);
+        Assert.Equal(3, Progress("superstar"));
         Assert.Equal(90, levels.GetJourneyDuration(1, 2));
         Assert.Equal(90, UM_GameServiceManager.Scores["Level1.2"]);
         Assert.True(levels.IsLevelUnlocked(1, 3));

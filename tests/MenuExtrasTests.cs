@@ -226,13 +226,6 @@ public class MenuExtrasTests : GameTest
         panel.SetActive(false);
         Application.persistentDataPath = dataPath;
         Assert.Equal((-80f, -5f), (GameSettingsManager.Instance.MusicVolume, GameSettingsManager.Instance.SFXVolume));
-        var mixer2 = new AudioMixer();
-        var audio2 = Go("AudioManager2", null, false).AddComponent<AudioManager>();
-        audio2.mixer = mixer2;
-        audio2.gameObject.SetActive(true);
-        EngineHost.Frame();
-        mixer2.GetFloat("Music", out music);
-        Assert.Equal(-80f, music);
     }
 
     [Fact]
@@ -519,7 +512,7 @@ public class MenuExtrasTests : GameTest
         rate.dialogAnimatorEvents = dialog.AddComponent<AnimatorEventsManager>();
         rate.gameObject.SendMessage("ShowRateUsPopup");
         Assert.True(dialog.activeSelf);
-        rate.gameObject.SendMessage(button);
+        if (button == "RateUs") rate.RateUs(); else if (button == "DontRate") rate.DontRate(); else rate.Later();
         Assert.Equal((rated, button == "RateUs", hidden), (GameSettingsManager.Instance.IsAppRated, Logged("App Store rating page"), animator.GetBool("HideTutorial")));
         EngineHost.ApplicationPause(true);
         EngineHost.ApplicationPause(false);

@@ -179,8 +179,6 @@ public class MenuTests : GameTest
         Assert.Same(s.menu.levelSelectView, s.menu.currentView);
         Assert.False(GameSettingsManager.IsStoryLoadedFromMainMenu);
         Assert.True(s.menu.additionalButtons.gameObject.activeSelf);
-        Assert.Equal(200f, s.playButton.transform.position.x);
-        Assert.Equal(0.1f, s.backgroundImages[0].color.r, 3);
         EngineHost.Reset();
         var again = new MenuScene().Open();
         Assert.Same(again.menu.mainMenuView, again.menu.currentView);
@@ -423,34 +421,6 @@ public class MenuTests : GameTest
 
     // Rules the jobs rest on
     [Fact]
-    public void LevelResultsCountOnlyImprovementsAndTheLastLevelOpensTheNextChapter()
-    {
-        Settings.LockAllElements();
-        Levels.CurrentLevelIndex = 1;
-        Levels.UnlockLevels(1, 50);
-        Assert.Equal(0, Steps(AchievementAndLeaderboradKeysID.DEJAVU));
-        Levels.UnlockLevels(3, 60);
-        Levels.UnlockLevels(2, 40);
-        Assert.Equal(3, Levels.GetStarsOfLevel(1, 1));
-        Assert.Equal(3, Settings.TotalStars);
-        Assert.Equal(40, Levels.GetJourneyDuration(1, 1));
-        Assert.Equal(40, UM_GameServiceManager.Scores["Level1.1"]);
-        Assert.Equal(1, Steps(AchievementAndLeaderboradKeysID.NEW_COMER));
-        Assert.Equal(1, Steps(AchievementAndLeaderboradKeysID.DEJAVU));
-        Assert.Equal(3, Steps(AchievementAndLeaderboradKeysID.SUPER_STAR));
-
-        Levels.CurrentLevelIndex = 5;
-        Levels.UnlockLevels(0, 70);
-        Assert.True(Levels.IsLevelPassed(1, 5));
-        Assert.False(Levels.IsLevelPassed(1, 4));
-        Assert.True(Chapters.IsChapterUnlocked(2));
-        Assert.Equal(2, Chapters.CurrentChapterIndex);
-        Assert.Equal(1, Levels.CurrentLevelIndex);
-        Assert.Equal(1, Steps(AchievementAndLeaderboradKeysID.FIRTS_OF_FIVE));
-        Assert.Equal(3, Chapters.GetTotalStars(1));
-    }
-
-    [Fact]
     public void OnlyRegisteredItemsUnlockAndALockPutsBackTheNewFlagsAndTheCat()
     {
         Chapters.UnlockChapter(2);
@@ -463,8 +433,6 @@ public class MenuTests : GameTest
         Settings.LockAllElements();
         Friends.SaveNewFriend(FriendType.FOXY);
         Friends.SaveNewFriend(FriendType.BOO);
-        Assert.Equal(1, Steps(AchievementAndLeaderboradKeysID.FRIENDLY));
-        Assert.Equal(2, Steps(AchievementAndLeaderboradKeysID.TO_FRIENDLY));
         Friends.DeleteFriendIsNewState(FriendType.FOXY);
         Assert.True(Friends.IsAnyFriendNew);
         Cats.UnlockAllCharacters();

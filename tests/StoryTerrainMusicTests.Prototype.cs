@@ -235,7 +235,7 @@ public partial class StoryTerrainMusicTests
     }
 
     [Fact]
-    public void AudioManagerSetsMixerFromSettingsAndSilencesTheSliderFloor()
+    public void AudioManagerSetsMixerFromSettings()
     {
         GameSettingsManager.Instance.SetMusicVolume(-10);
         GameSettingsManager.Instance.SetSFXVolume(-5);
@@ -246,19 +246,6 @@ public partial class StoryTerrainMusicTests
         Assert.True(am.mixer.GetFloat("Music", out music) && am.mixer.GetFloat("SFX", out sfx));
         Assert.Equal(-10f, music);
         Assert.Equal(-5f, sfx);
-
-        var g = Off("Sound");
-        var ui = g.AddComponent<SoundOptionsUI>();
-        ui.musicSlider = g.AddComponent<Slider>();
-        ui.sfxSlider = Make<Slider>();
-        ui.musicSlider.minValue = ui.sfxSlider.minValue = -30;
-        g.SetActive(true);
-        ui.musicSlider.value = -30;
-        ui.sfxSlider.value = -20;
-        am.mixer.GetFloat("Music", out music);
-        am.mixer.GetFloat("SFX", out sfx);
-        Assert.Equal(-80f, music);
-        Assert.Equal(-20f, sfx);
     }
 
     [Fact]

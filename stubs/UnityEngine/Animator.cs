@@ -78,24 +78,24 @@ namespace UnityEngine
         }
 
         /// <summary>Host: defines a state (a second call updates tag and length).</summary>
-        public void AddState(string name, string tag = null, float length = 1f)
+        public void AddState(string name, string tag = null, float length = 1f) { var s = Get(name); s.tag = tag; s.length = length; }
+        State Get(string name)
         {
-            if (!states.TryGetValue(name, out var s)) states[name] = s = new State { name = name };
-            s.tag = tag; s.length = length;
-            if (first == null) first = s;
+            if (!states.TryGetValue(name, out var s)) { states[name] = s = new State { name = name }; if (first == null) first = s; }
+            return s;
         }
         /// <summary>Host: attaches a new behaviour to a state (defined if new), or to every state when state is null.</summary>
         public T AddBehaviour<T>(string state = null) where T : StateMachineBehaviour
         {
             var b = ScriptableObject.CreateInstance<T>();
             if (state == null) everyState.Add(b);
-            else { if (!states.ContainsKey(state)) AddState(state); states[state].behaviours.Add(b); }
+            else Get(state).behaviours.Add(b);
             return b;
         }
         /// <summary>Host (and Play): leaves the current state (OnStateExit) and enters this one (OnStateEnter) if the animator is active and enabled.</summary>
         public void SetState(string name)
         {
-            if (!states.TryGetValue(name, out var s)) { AddState(name); s = states[name]; }
+            var s = Get(name);
             var old = current;
             bool run = isActiveAndEnabled;
             if (run && old != null) foreach (var b in Of(old)) Safe(() => b.OnStateExit(this, Info(old), 0));
@@ -108,15 +108,13 @@ namespace UnityEngine
         /// <summary>Once a frame: enters the default state, or calls OnStateUpdate of the current one.</summary>
         internal static void UpdateAll()
         {
-            foreach (var g in World.objects.ToArray())
-                if (g.activeInHierarchy)
-                    foreach (var c in g.comps.ToArray())
-                        if (c is Animator a && a.enabled && !a.destroyed)
-                        {
-                            if (a.current == null) { if (a.first != null) a.SetState(a.first.name); continue; }
-                            var s = a.current;
-                            foreach (var b in a.Of(s)) if (a.current == s && a.isActiveAndEnabled) Safe(() => b.OnStateUpdate(a, a.Info(s), 0));
-                        }
+            foreach (var a in FindObjectsOfType<Animator>())
+            {
+                if (a.destroyed || !a.isActiveAndEnabled) continue;
+                if (a.current == null) { if (a.first != null) a.SetState(a.first.name); continue; }
+                var s = a.current;
+                foreach (var b in a.Of(s)) if (a.current == s && a.isActiveAndEnabled) Safe(() => b.OnStateUpdate(a, a.Info(s), 0));
+            }
         }
     }
 

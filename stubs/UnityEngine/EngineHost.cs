@@ -197,7 +197,7 @@ namespace UnityEngine
         internal static void Each(string name)
         {
             foreach (var m in behaviours.ToArray())
-                if (m.live && m.started && !m.destroyed && Find(m.GetType(), name) != null) Send(m, name);
+                if (m.live && m.started && !m.destroyed) Send(m, name);
         }
 
         internal static void Step(Coroutine c)

@@ -38,6 +38,6 @@ namespace UnityEngine
             down.Clear(); held.Clear();
             touchList = new Touch[0];
         }
-        internal static void Clear() { held.Clear(); down.Clear(); axes.Clear(); touchList = new Touch[0]; acceleration = default(Vector3); }
+        internal static void Clear() { EndFrame(); axes.Clear(); acceleration = default(Vector3); }
     }
 }

@@ -149,12 +149,12 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in (IDictionary)v) nd[Copy(e.Key, map, all)] = Copy(e.Value, map, all);
                 return nd;
             }
-            if (Engine(t) || (!all && SerializableType(t)))
+            bool eng = Engine(t);
+            if (eng || (!all && SerializableType(t)))
             {
-                object n = Engine(t) ? RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t, true);
+                object n = eng ? RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t, true);
                 map[v] = n;
-                if (Engine(t)) for (var b = t; b != null && b != typeof(object); b = b.BaseType) foreach (var f in b.GetFields(F)) f.SetValue(n, Copy(f.GetValue(v), map, true));
-                else CopyFields(v, n, map);
+                CopyFields(v, n, map);
                 return n;
             }
             return v;

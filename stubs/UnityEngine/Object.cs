@@ -70,7 +70,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour m && !m.destroyed && go.activeInHierarchy)
                 {
                     if (value) m.Wake();
-                    else if (m.live) { m.live = false; World.Send(m, "OnDisable"); }
+                    else m.Disable();
                 }
             }
         }
@@ -90,8 +90,9 @@ namespace UnityEngine
         internal void Sleep()
         {
             StopAllCoroutines();
-            if (live) { live = false; World.Send(this, "OnDisable"); }
+            Disable();
         }
+        internal void Disable() { if (live) { live = false; World.Send(this, "OnDisable"); } }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -47,6 +47,13 @@ public abstract class GameTest : IDisposable
         return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
+    /// <summary>The engine logs what a script threw; none may have.</summary>
+    protected static void NoErrors()
+    {
+        var e = EngineHost.Log.FindAll(l => l.StartsWith("Exception") || l.StartsWith("Error"));
+        Assert.True(e.Count == 0, string.Join("\n", e));
+    }
+
     /// <summary>Runs frames of 1/60 s until the given seconds have passed.</summary>
     protected static void Run(float seconds, float step = 1f / 60f)
     {

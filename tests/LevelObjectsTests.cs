@@ -23,7 +23,6 @@ public class LevelObjectsTests : GameTest
     static Collider Blob() => Add<SphereCollider>(new GameObject("Blob") { tag = "Blob" });
     static void Send(Component c, string message, object arg) => c.gameObject.SendMessage(message, arg);
     static Sprite Pic() => Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
-    static void NoErrors() => Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     static int Progress(string id) => UM_GameServiceManager.Instance.GetAchievementProgressInSteps(id);
     static BlobEyes Eyes(GameObject parent)
     {

@@ -58,7 +58,7 @@ public class LevelTests : GameTest
         Assert.Equal(new[] { "Collect 1 dumplings", "Catch 1 bugs", "Finish in under 3 seconds" }, s.complete.missionsText.Select(t => t.text));
         Assert.Equal(new[] { true, false, true }, Active(s.complete.missionsCompletedStatus));
         Assert.Equal(new[] { true, true, false }, Active(s.stars));
-        Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+        NoErrors();
     }
 
     [Fact]

@@ -20,12 +20,10 @@ public class MenuExtrasTests : GameTest
         if (parent != null) g.transform.SetParent(parent.transform, false);
         return g;
     }
-    static T Add<T>(GameObject g) where T : Component => g.GetComponent<T>() ?? g.AddComponent<T>();
-    static T Node<T>(string name, Component parent = null, bool active = true) where T : Component => Add<T>(Go(name, parent, active));
     static bool Logged(string s) => EngineHost.Log.Exists(l => l.Contains(s));
     static Slider Slider(string name, GameObject parent, float min = 0f, float max = 1f)
     {
-        var s = Node<Slider>(name, parent.transform);
+        var s = Make<Slider>(name, parent.transform);
         s.minValue = min; s.maxValue = max;
         return s;
     }
@@ -45,12 +43,12 @@ public class MenuExtrasTests : GameTest
         var shot = prefab.AddComponent<ScreenshotProperties>();
         shot.image = prefab.AddComponent<RawImage>();
         prefab.AddComponent<Button>().onClick.AddPersistentListener(shot.SelectImageForZoom);
-        shot.screenshotName = Node<Text>("name", prefab.transform);
-        shot.screenshotDescription = Node<Text>("tags", prefab.transform);
+        shot.screenshotName = Make<Text>("name", prefab.transform);
+        shot.screenshotDescription = Make<Text>("tags", prefab.transform);
         var view = Go("catstagramView", null, false);
-        var scroll = Node<ScrollRect>("scroll", view.transform);
-        scroll.content = Node<RectTransform>("content", scroll);
-        Node<RectTransform>("header", scroll.content);
+        var scroll = Make<ScrollRect>("scroll", view.transform);
+        scroll.content = Make<RectTransform>("content", scroll);
+        Make<RectTransform>("header", scroll.content);
         scroll.gameObject.AddComponent<ScrollRectInstagramSelect>().enabled = false;
         var feed = view.AddComponent<InstagramUI>();
         feed.instagramPrefab = (RectTransform)prefab.transform;
@@ -61,7 +59,7 @@ public class MenuExtrasTests : GameTest
 
     static InstagramScaleImage Zoomer(out ScrollRect zoom)
     {
-        zoom = Node<ScrollRect>("zoom", null, false);
+        zoom = Go("zoom", null, false).AddComponent<ScrollRect>();
         zoom.gameObject.AddComponent<Image>().color = Color.clear;
         var scaler = Go("zoomer", null, false).AddComponent<InstagramScaleImage>();
         scaler.scrollRect = zoom;
@@ -142,7 +140,7 @@ public class MenuExtrasTests : GameTest
     [Fact]
     public void GallerySaveReportsAFailureAndAnswersEachSaveOnce()
     {
-        var shot = Node<ScreenshotProperties>("photo");
+        var shot = Make<ScreenshotProperties>("photo");
         shot.image = shot.gameObject.AddComponent<RawImage>();
         shot.SavePhotoToGallary();
         Assert.True(Logged("[Alert] Failed!"));
@@ -156,7 +154,7 @@ public class MenuExtrasTests : GameTest
     {
         var a = Go(id, view.transform, false).AddComponent<AchievementUI>();
         a.achievementID = id;
-        a.achievementProgress = Node<Text>("progress", a);
+        a.achievementProgress = Make<Text>("progress", a);
         a.lockedAchievement = Go("locked", a);
         a.unlockedAchievement = Go("unlocked", a);
         a.gameObject.SetActive(true);
@@ -266,7 +264,7 @@ public class MenuExtrasTests : GameTest
 
     static LanguageItemUI Language(GameObject list, SystemLanguage language)
     {
-        var item = Node<LanguageItemUI>(language.ToString(), list.transform);
+        var item = Make<LanguageItemUI>(language.ToString(), list.transform);
         item.language = language;
         item.isSelectedObject = Go("selected", item, false);
         return item;
@@ -296,7 +294,7 @@ public class MenuExtrasTests : GameTest
         var view = Go("optionsView", null, false);
         var animator = view.AddComponent<Animator>();
         var options = view.AddComponent<OptionsMenuManager>();
-        options.returnButton = Node<Button>("return", options);
+        options.returnButton = Make<Button>("return", options);
         int closed = 0;
         options.returnButton.onClick.AddPersistentListener(() => closed++);
         view.SetActive(true);
@@ -367,13 +365,13 @@ public class MenuExtrasTests : GameTest
         var loading = view.AddComponent<T>();
         if (withCanvas)
         {
-            loading.mainCanvas = Node<Canvas>("MenuCanvas");
-            loading.mainCanvas.worldCamera = Node<Camera>("Main Camera");
+            loading.mainCanvas = Make<Canvas>("MenuCanvas");
+            loading.mainCanvas.worldCamera = Make<Camera>("Main Camera");
             loading.mainCanvas.worldCamera.gameObject.AddComponent<AudioSource>();
         }
         loading.waitTime = wait;
         loading.levelName = level;
-        loading.loadingProgressText = Node<Text>("progress", view.transform);
+        loading.loadingProgressText = Make<Text>("progress", view.transform);
         return loading;
     }
 
@@ -394,7 +392,7 @@ public class MenuExtrasTests : GameTest
         Run(0.2f);
         Assert.Equal("Level2.3", SceneManager.GetActiveScene().name);
 
-        var hud = Hud(2, 3);
+        var hud = new LevelScene(2, 3).Open().menu;
         hud.GetComponent<Canvas>().enabled = false;
         hud.GetComponent<Animator>().enabled = false;
         var cover = Loading<LoadingScreen>("", 60f, false);
@@ -421,40 +419,10 @@ public class MenuExtrasTests : GameTest
         Assert.Equal(next, SceneManager.GetActiveScene().name);
     }
 
-    /// <summary>The level scene's HUD (GameMenuBehaviour with its canvas, animator and camera test) and StatisticsManager.</summary>
-    static GameMenuBehaviour Hud(int chapter, int level)
-    {
-        ChaptersController.Instance.CurrentChapterIndex = chapter;
-        LevelsController.Instance.CurrentLevelIndex = level;
-        Node<UpdateManager>("UpdateManager");
-        var quick = Go("Camera", null, false).AddComponent<QuickCameraTest>();
-        quick.camera = quick.gameObject.AddComponent<Camera>();
-        quick.gameObject.SetActive(true);
-        Node<StatisticsManager>("Statistics");
-        var g = Go("GameMenu", null, false);
-        g.AddComponent<Canvas>(); g.AddComponent<Animator>(); g.AddComponent<AudioSource>();
-        var hud = g.AddComponent<GameMenuBehaviour>();
-        hud.timerText = Node<Text>("timer", hud);
-        hud.tHinkaliCount = Node<Text>("hinkali", hud);
-        hud.tBugsCount = Node<Text>("bugs", hud);
-        hud.buttonsInput = Go("buttons", hud);
-        hud.accelerometerInput = Go("tilt", hud);
-        hud.newControlSystemInput = Go("newControls", hud);
-        g.SetActive(true);
-        return hud;
-    }
-
+    /// <summary>The level scene's LvlCompleteMenu with a rate-us cat (animator and button) for DEFAULT_CAT and SUSHI_CAT.</summary>
     static LvlCompleteMenu Complete(int chapter, int level)
     {
-        var hud = Hud(chapter, level);
-        var m = Go("LvlCompleteMenu", hud, false).AddComponent<LvlCompleteMenu>();
-        m.hinkaliCount = Node<Text>("hinkali", m).gameObject.AddComponent<ResultCounterUI>();
-        m.bugsCount = Node<Text>("bugs", m).gameObject.AddComponent<ResultCounterUI>();
-        m.journeyDuration = Node<Text>("time", m);
-        m.bestJourneyDuration = Node<Text>("best", m);
-        m.missionsText = new Text[0];
-        m.missionsCompletedStatus = new Image[0];
-        m.lvlCompleteStars = new GameObject[0];
+        var m = new LevelScene(chapter, level).Open().complete;
         m.mainCharacters = new[] { Cat.DEFAULT_CAT, Cat.SUSHI_CAT }.Select(c =>
         {
             var cat = Go(c.ToString(), m, false);
@@ -468,8 +436,8 @@ public class MenuExtrasTests : GameTest
     [Fact]
     public void RateUsCatOnLevelFiveOpensTheStoreAndHidesAfterTheReturn()
     {
-        CharacterSelectController.Instance.CurrentCharacter = Cat.SUSHI_CAT;
         var menu = Complete(2, 5);
+        CharacterSelectController.Instance.CurrentCharacter = Cat.SUSHI_CAT;
         menu.gameObject.SetActive(true);
         var cat = menu.mainCharacters[1].character;
         Assert.Equal((false, true), (menu.mainCharacters[0].character.activeSelf, cat.activeSelf));
@@ -508,7 +476,7 @@ public class MenuExtrasTests : GameTest
     {
         var dialog = Go("dialog", null, false);
         var animator = dialog.AddComponent<Animator>();
-        var rate = Node<RateUsDialog>("RateUs");
+        var rate = Make<RateUsDialog>("RateUs");
         rate.dialogAnimatorEvents = dialog.AddComponent<AnimatorEventsManager>();
         rate.gameObject.SendMessage("ShowRateUsPopup");
         Assert.True(dialog.activeSelf);

@@ -42,13 +42,6 @@ public class MenuTests : GameTest
         return setup;
     }
 
-    /// <summary>The engine logs what a script threw; none may have.</summary>
-    static void NoErrors()
-    {
-        var e = EngineHost.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")).ToArray();
-        Assert.True(e.Length == 0, string.Join("\n", e));
-    }
-
     static void Stars(int chapter, params int[] stars)
     {
         for (int l = 0; l < stars.Length; l++) Levels.SetLevelStarsAndTime(chapter, l + 1, stars[l], 30);

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Bounds, Rect, Plane and Ray.
-using System;
 using System.Globalization;
 
 namespace UnityEngine

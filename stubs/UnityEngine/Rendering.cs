@@ -113,7 +113,6 @@ namespace UnityEngine
                 int[] t = Array.ConvertAll(m.GetTriangles(ci.subMeshIndex), i => i + start);
                 if (mergeSubMeshes) merged.AddRange(t); else subs.Add(t);
             }
-            Clear();
             vertices = v.ToArray(); normals = n.ToArray(); uv = u.ToArray(); colors = c.ToArray();
             if (mergeSubMeshes) subs.Add(merged.ToArray());
             _subs = subs.Count > 0 ? subs : new List<int[]> { new int[0] };

@@ -240,9 +240,7 @@ namespace DG.Tweening
     static class Lerp
     {
         internal static float F(float a, float b, float t) { return a + (b - a) * t; }
-        internal static Color C(Color a, Color b, float t) { return Color.LerpUnclamped(a, b, t); }
-        internal static Vector2 V2(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
-        internal static Vector3 V3(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
+        internal static Vector2 V2(Vector2 a, Vector2 b, float t) { return Vector3.LerpUnclamped(a, b, t); }
         internal static string Text(string a, string b, float t)
         {
             int n = Math.Min(Math.Max((int)Math.Round(b.Length * t), 0), b.Length);

@@ -21,7 +21,7 @@ namespace DG.Tweening
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
-            return Make(target, () => target.color, v => target.color = v, endValue, duration, Lerp.C);
+            return Make(target, () => target.color, v => target.color = v, endValue, duration, Color.LerpUnclamped);
         }
 
         /// Types endValue out over the duration, over the text there was at the start.
@@ -60,7 +60,7 @@ namespace DG.Tweening
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
-            return Make(target, () => target.localScale, v => target.localScale = v, new Vector3(endValue, endValue, endValue), duration, Lerp.V3);
+            return Make(target, () => target.localScale, v => target.localScale = v, new Vector3(endValue, endValue, endValue), duration, Vector3.LerpUnclamped);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)

@@ -6,8 +6,8 @@ using UnityEngine;
 /// A soft-body sprite. On Start (or first use) it builds its central point, a child with a Rigidbody and a
 /// SphereCollider, and with PhysicsStyle.Grid a row-major grid of points (ReferencePoints[row * m_GridColumns + column]),
 /// the central point last; otherwise ReferencePoints holds only the central point. Forces act on the central point,
-/// and the body's transform follows it. A collision sent to the body's object or to a point's object is handed on to
-/// the body's object as OnJellyCollisionEnter(JellyCollision).
+/// and the body's transform follows it. A collision sent to a point's object is handed on to the body's object as
+/// OnJellyCollisionEnter(JellyCollision).
 /// </summary>
 public abstract class JellySprite : MonoBehaviour
 {
@@ -25,7 +25,6 @@ public abstract class JellySprite : MonoBehaviour
     public class JellyCollision
     {
         public Collision Collision { get; set; }
-        public ReferencePoint ReferencePoint { get; set; }
     }
 
     public PhysicsStyle m_Style = PhysicsStyle.Circle;
@@ -63,11 +62,8 @@ public abstract class JellySprite : MonoBehaviour
         go.transform.localPosition = localPosition;
         go.AddComponent<Rigidbody>().mass = mass;
         go.AddComponent<SphereCollider>().sharedMaterial = m_PhysicsMaterial;
-        ReferencePoint point = new ReferencePoint(go);
-        JellySpriteReferencePoint relay = go.AddComponent<JellySpriteReferencePoint>();
-        relay.ParentJellySprite = this;
-        relay.Point = point;
-        return point;
+        go.AddComponent<JellySpriteReferencePoint>().ParentJellySprite = this;
+        return new ReferencePoint(go);
     }
 
     /// <summary>The body follows its central point as the physics moves it.</summary>
@@ -95,11 +91,9 @@ public abstract class JellySprite : MonoBehaviour
         foreach (ReferencePoint point in ReferencePoints) point.GameObject.GetComponent<Collider>().sharedMaterial = material;
     }
 
-    protected void OnCollisionEnter(Collision collision) { OnPointCollisionEnter(collision, CentralPoint); }
-
-    internal void OnPointCollisionEnter(Collision collision, ReferencePoint point)
+    internal void OnPointCollisionEnter(Collision collision)
     {
-        gameObject.SendMessage("OnJellyCollisionEnter", new JellyCollision { Collision = collision, ReferencePoint = point });
+        gameObject.SendMessage("OnJellyCollisionEnter", new JellyCollision { Collision = collision });
     }
 }
 
@@ -116,7 +110,6 @@ public class UnityJellySprite : JellySprite
 public class JellySpriteReferencePoint : MonoBehaviour
 {
     public JellySprite ParentJellySprite;
-    public JellySprite.ReferencePoint Point;
 
-    private void OnCollisionEnter(Collision collision) { ParentJellySprite.OnPointCollisionEnter(collision, Point); }
+    private void OnCollisionEnter(Collision collision) { ParentJellySprite.OnPointCollisionEnter(collision); }
 }

@@ -83,7 +83,7 @@ public static class Triangulate {
     /// <summary>
     /// Signed shoelace area; positive for counter-clockwise order in x/y.
     /// </summary>
-    private static float Area ( List<Vector3> points ) {
+    public static float Area ( List<Vector3> points ) {
         int n = points.Count;
         float A = 0.0f;
         for ( int p = n - 1, q = 0; q < n; p = q++ ) {

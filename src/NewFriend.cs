@@ -99,8 +99,8 @@ public class NewFriend : Updater
             {
                 if (OnNewFriendEnter != null)
                 {
-                    // Array.Find returns null when no entry matches friendType, and reading
-                    // characterExpressions then throws.
+                    // FriendProperties is a struct: when no entry matches friendType, Array.Find gives
+                    // an empty entry, and the dialog gets null lines.
                     OnNewFriendEnter(System.Array.Find(friendsExpressions.friendsProperties, (FriendProperties fe) => { return fe.friendType == friendType; })
                         .characterExpressions, friendPictureProperties, friendType);
                 }

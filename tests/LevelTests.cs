@@ -55,7 +55,7 @@ public class LevelTests : GameTest
         Assert.Equal("0", Shown(s.complete.bugsCount));
         Assert.Equal("02:05", s.complete.journeyDuration.text);
         Assert.Equal("02:05", s.complete.bestJourneyDuration.text);
-        Assert.Equal(new[] { "Collect 1 dumplings", "Catch 1 bugs", "Finish in under 3 seconds" }, s.complete.missionsText.Select(t => t.text));
+        Assert.Equal(new[] { "Collect 1 dumplings", "Catch 1 bugs", "Finish in under 3 minutes" }, s.complete.missionsText.Select(t => t.text));
         Assert.Equal(new[] { true, false, true }, Active(s.complete.missionsCompletedStatus));
         Assert.Equal(new[] { true, true, false }, Active(s.stars));
         NoErrors();

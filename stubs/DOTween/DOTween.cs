@@ -221,8 +221,10 @@ namespace DG.Tweening
             for (int k = 0; k < items.Count; k++)
             {
                 var t = items[back ? items.Count - 1 - k : k];
-                if (t.insertAt > hi || t.insertAt + t.Span < lo) continue;
-                t.Render(Math.Min(Math.Max(local - t.insertAt, 0f), t.Span), false);
+                float end = t.insertAt + t.Span;
+                if (t.insertAt > hi || end < lo) continue;
+                // A step whose part has been passed is finished, whatever the float sum of its pieces.
+                t.Render(local >= end ? t.Span : Math.Max(local - t.insertAt, 0f), local >= end);
             }
         }
 

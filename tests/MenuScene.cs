@@ -132,7 +132,7 @@ public class MenuScene
                 lv.stars = new Image[3];
                 for (int s = 0; s < 3; s++) { lv.stars[s] = Node<Image>("star" + (s + 1), lv.starParent); lv.stars[s].gameObject.SetActive(false); }
                 lv.missions = new[] { new MissionInfo { missionType = MissionType.COLLECT_HINKALI, missionValue = 10 * (l + 1) },
-                    new MissionInfo { missionType = MissionType.FINISH_UNDER, missionValue = 60 } };
+                    new MissionInfo { missionType = MissionType.FINISH_UNDER, missionValue = 2 } };
                 var level = lv;
                 lv.gameObject.AddComponent<Button>().onClick.AddPersistentListener(() => menu.SetPlayButtonPosAndShowMissions(level));
                 levels[c][l] = lv;

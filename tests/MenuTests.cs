@@ -247,7 +247,7 @@ public class MenuTests : GameTest
         Assert.True(s.playButton.gameObject.activeSelf);
         Assert.Equal(600f, s.playButton.transform.position.x);
         Assert.Equal("Collect 30 dumplings", s.missions.missionsText[0].text);
-        Assert.Equal("Finish in under 60 seconds", s.missions.missionsText[1].text);
+        Assert.Equal("Finish in under 2 minutes", s.missions.missionsText[1].text);
 
         lv[0].GetComponent<Button>().onClick.Invoke();
         Assert.Equal(200f, s.playButton.transform.position.x);

@@ -465,10 +465,11 @@ public class GameMenuBehaviour : Updater
 
         // On level 5 of chapter 5 or later, an unseen ending story raises OnGameEnd instead of
         // loading a scene. Chapter 5's ending is saved as the last story, a DLC chapter's under its index.
-        if (ChaptersController.Instance.CurrentChapterIndex >= 5 && LevelsController.Instance.CurrentLevelIndex == 5)
+        // The level's own indices from Awake: finishing it may have moved the controllers on.
+        if (CurrentChapterIndex >= 5 && CurrentLevelIndex == 5)
         {
-            if (!GameSettingsManager.Instance.IsLastStoryShown || (ChaptersController.Instance.CurrentChapterIndex > 5 &&
-                !GameSettingsManager.Instance.IsEndDLCStoryShown(ChaptersController.Instance.CurrentChapterIndex)))
+            if (!GameSettingsManager.Instance.IsLastStoryShown || (CurrentChapterIndex > 5 &&
+                !GameSettingsManager.Instance.IsEndDLCStoryShown(CurrentChapterIndex)))
             {
                 if (OnGameEnd != null) OnGameEnd();
                 return;

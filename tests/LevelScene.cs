@@ -200,6 +200,14 @@ public class LevelScene
         return c;
     }
 
+    /// <summary>The level's end trigger, as its prefab holds it.</summary>
+    public LevelEndTrigger AddEnd() => Add<LevelEndTrigger>("LevelEnd", null, e =>
+    {
+        e.gameObject.AddComponent<AudioSource>();
+        e.gameObject.AddComponent<Animation>().clip = new AnimationClip();
+        e.endSound = Clip("end");
+    });
+
     /// <summary>Wakes the scene: updates, statistics, world, the level's objects, then the rest; runs a frame (the HUD
     /// animator enters StartPanel); with begin, leaves the start panel and runs another frame.</summary>
     public LevelScene Open(bool begin = true)

@@ -13,18 +13,11 @@ public class LevelTests : GameTest
     static bool[] Active(params GameObject[] l) => l.Select(g => g.activeSelf).ToArray();
     static int Count(string name) => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == name);
 
-    static LevelEndTrigger AddEnd(LevelScene s) => s.Add<LevelEndTrigger>("LevelEnd", null, e =>
-    {
-        e.gameObject.AddComponent<AudioSource>();
-        e.gameObject.AddComponent<Animation>().clip = new AnimationClip();
-        e.endSound = LevelScene.Clip("end");
-    });
-
     [Fact]
     public void BlobAtTheEndFinishesTheLevelOnce()
     {
         var s = new LevelScene(1, 1, true, M(MissionType.COLLECT_HINKALI, 1), M(MissionType.COLLECT_BUGS, 1), M(MissionType.FINISH_UNDER, 3));
-        var end = AddEnd(s);
+        var end = s.AddEnd();
         var dumpling = s.Add<BoxCollider>("Hinkali", "Hinkali");
         s.Open();
         s.Enter(dumpling);
@@ -118,7 +111,7 @@ public class LevelTests : GameTest
     public void EscapeActsOnTheScreenShown(string screen, string trigger)
     {
         var s = new LevelScene();
-        var end = AddEnd(s);
+        var end = s.AddEnd();
         s.Open();
         if (screen == "LvlComplete") { s.Enter(end); Run(5.1f); }
         if (screen == "Pause" || screen == "Options") s.Go("ShowPause", "Pause");
@@ -411,7 +404,7 @@ public class LevelTests : GameTest
     public void FinishingTheLastLevelOpensTheNextChapter(int chapter, int level, string returnScene)
     {
         var s = new LevelScene(chapter, level);
-        var end = AddEnd(s);
+        var end = s.AddEnd();
         s.Open();
         s.Enter(end);
         Assert.Equal(level == 5, ChaptersController.Instance.IsChapterUnlocked(chapter + 1));
@@ -475,7 +468,7 @@ public class LevelTests : GameTest
     public void FinishUnderCountsWholeMinutes(int seconds, bool inTime)
     {
         var s = new LevelScene(1, 1, true, M(MissionType.FINISH_UNDER, 3));
-        var end = AddEnd(s);
+        var end = s.AddEnd();
         s.Open();
         Run(seconds + 0.5f, 0.5f);
         s.Enter(end);

@@ -139,27 +139,35 @@ public partial class StoryTerrainMusicTests : GameTest
         return m;
     }
 
-    static void PressBackInLastLevel(int chapter)
+    /// <summary>Plays the opened level to its end, shows the level-complete menu (app rated, so no rate-us cat) and
+    /// presses its back button.</summary>
+    static void FinishAndPressBack(LevelScene s, LevelEndTrigger end)
     {
-        ChaptersController.Instance.CurrentChapterIndex = chapter;
-        LevelsController.Instance.CurrentLevelIndex = 5;
-        Off("GameMenu").AddComponent<GameMenuBehaviour>().BackToMainMenu();
+        GameSettingsManager.Instance.IsAppRated = true;
+        s.Enter(end);
+        Run(5.1f);
+        s.Go("LvlComplete");
+        s.menu.BackToMainMenu();
     }
 
     [Fact]
-    public void GameEndFadesToTheStoryAndUnlocksPovar()
+    public void FirstFinishOfTheLastLevelFadesToTheStoryAndUnlocksPovar()
     {
+        var s = new LevelScene(5, 5);
         MyFriendsManager.Instance.LockAllNPC();
+        var levelEnd = s.AddEnd();
         GameObject level = new GameObject("Level"), story = Off("Story");
         var end = GameEnd<GameEndMainGame>(level, story);
         end.sleepingChoo = new GameObject("Sleeping");
         end.stayingChoo = new GameObject("Staying");
         end.gameObject.SetActive(true);
-        EngineHost.Frame();
+        s.Open();
         Assert.True(end.sleepingChoo.activeSelf);
         Assert.False(end.stayingChoo.activeSelf);
 
-        PressBackInLastLevel(5);
+        FinishAndPressBack(s, levelEnd);
+        Assert.True(ChaptersController.Instance.IsChapterUnlocked(6));
+        Assert.True(MyFriendsManager.Instance.IsFriendUnlocked(MyFriendsManager.FriendType.POVAR));
         Assert.True(GameSettingsManager.Instance.IsLastStoryShown);
         Run(1.5f);
         Assert.InRange(end.fadeInBackground.color.a, 0.1f, 0.9f);
@@ -169,9 +177,8 @@ public partial class StoryTerrainMusicTests : GameTest
         Assert.True(story.activeSelf);
         Run(3f);
         Assert.False(end.fadeOutBackground.gameObject.activeSelf);
-
-        Eat(new GameObject("LevelEnd", typeof(AudioSource), typeof(Animation), typeof(BoxCollider)).AddComponent<LevelEndTrigger>());
-        Assert.True(MyFriendsManager.Instance.IsFriendUnlocked(MyFriendsManager.FriendType.POVAR));
+        Assert.Equal("Level5.5", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        NoErrors();
     }
 
     [Fact]
@@ -187,9 +194,12 @@ public partial class StoryTerrainMusicTests : GameTest
         Assert.False(main.sleepingChoo.activeSelf);
         main.gameObject.SetActive(false);
 
+        var s = new LevelScene(6, 5);
+        var levelEnd = s.AddEnd();
         GameObject level = new GameObject("Level"), story = Off("Story");
         GameEnd<GameEndDLC>(level, story).gameObject.SetActive(true);
-        PressBackInLastLevel(6);
+        s.Open();
+        FinishAndPressBack(s, levelEnd);
         Assert.True(GameSettingsManager.Instance.IsEndDLCStoryShown(6));
         Assert.False(GameSettingsManager.Instance.IsLastStoryShown);
         Run(3.1f);

@@ -9,8 +9,8 @@ public class CharacterSelectButtonUI : CharacterManager
 	/// </summary>
 	public override void OnEnable ()
 	{
-		// Brown cat unlocks only when the star total is exactly 75, not at 75 or more.
-		if ( GameSettingsManager.Instance.TotalStars == 75 && !CharacterSelectController.Instance.IsCharacterUnlocked(CharacterSelectController.CharacterType.BROWN_CAT))
+		// Brown cat unlocks once the star total reaches 75.
+		if ( GameSettingsManager.Instance.TotalStars >= 75 && !CharacterSelectController.Instance.IsCharacterUnlocked(CharacterSelectController.CharacterType.BROWN_CAT))
 		{
 			CharacterSelectController.Instance.UnlockCharacter(CharacterSelectController.CharacterType.BROWN_CAT);
 		}

@@ -118,8 +118,8 @@ public class CharacterSelectorUI : MonoBehaviour
 				continue;
 			}
 			int countStar = ChaptersController.Instance.GetTotalStars ((int)_characters [i].checkChapterID);
-			// A chapter's cat unlocks only when that chapter's star total is exactly 13.
-			if (countStar == 13)
+			// A chapter's cat unlocks once that chapter's star total reaches 13, and only once.
+			if (countStar >= 13 && !CharacterSelectController.Instance.IsCharacterUnlocked (_characters [i].characterType))
 				CharacterSelectController.Instance.UnlockCharacter (_characters [i].characterType);
 		}
 	}

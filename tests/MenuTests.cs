@@ -317,15 +317,17 @@ public class MenuTests : GameTest
     {
         Settings.LockAllElements();
         Stars(1, 3, 3, 3, 3, 1);
-        Stars(2, 3, 3, 3, 3, 0);
-        Settings.TotalStars = 75;
+        Stars(2, 3, 3, 3, 3, 2);
+        Stars(3, 3, 3, 3, 3, 0);
+        Settings.TotalStars = 77;
         var s = new MenuScene().Open();
         s.Go(s.menu.ShowLevelSelect);
         Assert.True(Cats.IsCharacterUnlocked(Cat.BROWN_CAT));
         Assert.True(s.characterButton.partcileSystem.activeSelf);
         s.Go(s.menu.ShowCharacterSelect);
         Assert.True(Cats.IsCharacterUnlocked(Cat.SUSHI_CAT));
-        Assert.False(Cats.IsCharacterUnlocked(Cat.GIRL_CAT));
+        Assert.True(Cats.IsCharacterUnlocked(Cat.GIRL_CAT));
+        Assert.False(Cats.IsCharacterUnlocked(Cat.WHITE_CAT));
         Assert.False(Cats.IsCharacterUnlocked(Cat.GRAY_CAT));
         var sushi = s.characters[(int)Cat.SUSHI_CAT];
         Assert.True(sushi.unlockedCharacter.activeSelf);
@@ -336,6 +338,11 @@ public class MenuTests : GameTest
         Assert.False(Cats.IsCharacterNew(Cat.SUSHI_CAT));
         Assert.False(sushi.glowImage.activeSelf);
         Assert.True(Cats.IsCharacterNew(Cat.BROWN_CAT));
+        s.Go(s.menu.ShowLevelSelect);
+        s.Go(s.menu.ShowCharacterSelect);
+        Assert.True(s.menu.characterView.activeSelf);
+        Assert.False(Cats.IsCharacterNew(Cat.SUSHI_CAT));
+        Assert.False(sushi.glowImage.activeSelf);
         NoErrors();
     }
 

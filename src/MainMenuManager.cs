@@ -261,6 +261,8 @@ public class MainMenuManager : BaseViewManager
             ShowLevelSelect();
         else if (previousView == chapterSelectView)
             ShowChapterSelect();
+        else if (previousView == mainMenuView)
+            ShowMainMenu();
     }
 
     void DisableViewElements()

@@ -412,8 +412,13 @@ public class MenuTests : GameTest
         rabbit.ShareImage();
         Assert.Contains("[Share] New Photo: My cat: RABBIT" + Environment.NewLine + "#cat #dumplings [image 64x48]", EngineHost.Log);
 
+        MenuScene.Escape();
+        s.Settle();
+        Assert.Same(s.menu.mainMenuView, s.menu.currentView);
         s.Go(s.menu.ShowCatstagram);
-        s.Go(s.menu.ShowMainMenu);
+        MenuScene.Escape();
+        s.Settle();
+        Assert.Same(s.menu.mainMenuView, s.menu.currentView);
         Assert.False(s.mainMenuUI.newFriendNotification.activeSelf);
         Assert.False(s.mainMenuUI.instagramNotification.activeSelf);
         NoErrors();

@@ -11,6 +11,7 @@ public class InstagramScaleImage : MonoBehaviour
 
 	private Image _backgroundImage;
 	private Transform _previousParent;
+	private int _previousSiblingIndex;
 	public float fadeDuration = 0.1f;
 
 	private Vector2 _previousPosition = Vector2.zero;
@@ -33,11 +34,13 @@ public class InstagramScaleImage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Parent and local position are stored so EndPhotoZooming can put the photo back.
+	/// Parent, place among its siblings and local position are stored so EndPhotoZooming can put
+	/// the photo back.
 	/// </summary>
 	void OnPhotoSelected(RectTransform transform)
 	{
 		_previousParent = transform.parent;
+		_previousSiblingIndex = transform.GetSiblingIndex();
 		_previousPosition = transform.localPosition;
 
         // Disabled so taps on the zoomed photo do not select it again.
@@ -61,6 +64,7 @@ public class InstagramScaleImage : MonoBehaviour
     public void EndPhotoZooming()
     {
         scrollRect.content.SetParent(_previousParent);
+        scrollRect.content.SetSiblingIndex(_previousSiblingIndex);
 
         Destroy(scrollRect.content.GetComponent<PhotoZoomPinch>());
 

@@ -102,7 +102,7 @@ public class MenuExtrasTests : GameTest
 
         scaler.EndPhotoZooming();
         Run(0.2f);
-        Assert.Same(content, photo.parent);
+        Assert.Same(photo, content.GetChild(1));
         Assert.Equal(600f, photo.localPosition.x, 3);
         Assert.True(photo.GetComponent<Button>().interactable);
         Assert.False(zoom.gameObject.activeSelf);

@@ -60,6 +60,15 @@ namespace UnityEngine
 
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
+        /// <summary>The place among the parent's children (0 for a root).</summary>
+        public int GetSiblingIndex() => par is null ? 0 : par.kids.IndexOf(this);
+        /// <summary>Moves this transform to that place among the parent's children.</summary>
+        public void SetSiblingIndex(int index)
+        {
+            if (par is null) return;
+            par.kids.Remove(this);
+            par.kids.Insert(Mathf.Clamp(index, 0, par.kids.Count), this);
+        }
         /// <summary>A child by name, or a path "a/b" through children.</summary>
         public Transform Find(string n)
         {

@@ -16,12 +16,16 @@ public class AudioManager : MonoBehaviour {
 	void OnEnable () {
 		SoundOptionsUI.OnMusicVolumeChanged += OnMusicVolumeChanged;
 		SoundOptionsUI.OnSFXVolumeChanged += OnSFXVolumeChanged;
+		OptionsUI.OnMusicVolumeChanged += OnMusicVolumeChanged;
+		OptionsUI.OnSFXVolumeChanged += OnSFXVolumeChanged;
 		GameMenuBehaviour.OnPaused += PauseUnpauseAllPLayebleAudio;
 	}
 
 	void OnDisable () {
 		SoundOptionsUI.OnMusicVolumeChanged -= OnMusicVolumeChanged;
 		SoundOptionsUI.OnSFXVolumeChanged -= OnSFXVolumeChanged;
+		OptionsUI.OnMusicVolumeChanged -= OnMusicVolumeChanged;
+		OptionsUI.OnSFXVolumeChanged -= OnSFXVolumeChanged;
 		GameMenuBehaviour.OnPaused -= PauseUnpauseAllPLayebleAudio;
 		// Leaving the paused snapshot on would keep audio muted after this object is gone.
 		if ( GameMenuBehaviour.Instance && GameMenuBehaviour.Instance.Paused ) {

@@ -227,6 +227,21 @@ public class MenuExtrasTests : GameTest
     }
 
     [Fact]
+    public void PauseMenuSoundSlidersChangeTheMixerAtOnce()
+    {
+        var s = new LevelScene().Open();
+        var options = s.pause.gameObject.AddComponent<OptionsUI>();
+        options.musicSlider = Slider("music", s.pause.gameObject, -40, 0);
+        options.sfxSlider = Slider("sfx", s.pause.gameObject, -40, 0);
+        s.Go("ShowPause", "Pause", "Options");
+        options.musicSlider.value = -25;
+        options.sfxSlider.value = -10;
+        s.audio.mixer.GetFloat("Music", out float music);
+        s.audio.mixer.GetFloat("SFX", out float sfx);
+        Assert.Equal((-25f, -10f), (music, sfx));
+    }
+
+    [Fact]
     public void ControlSlidersAllowOneSchemeAndAreSaved()
     {
         GameSettingsManager.Instance.SelectTilt();

@@ -210,7 +210,7 @@ ColorInfo Colors(Color c) => new ColorInfo { colors = new[] { c, c * 0.5f } };
 MissionInfo Mission(MissionType type, int value) => new MissionInfo { missionType = type, missionValue = value };
 MissionInfo[] Missions(int chapter, int level) => new[] { Mission(MissionType.COLLECT_HINKALI, 5 * (chapter + level)),
     Mission(chapter == 6 ? MissionType.COLLECT_PUMPKINS : chapter % 2 == 0 ? MissionType.COLLECT_CANDIES : MissionType.COLLECT_BUGS, 2 + level),
-    Mission(MissionType.FINISH_UNDER, 1 + level / 2) };
+    Mission(MissionType.FINISH_UNDER, 2 + level / 4) };
 
 ConfirmationDialogUI Dialog(string name, GameObject parent, bool withNo, string text)
 {

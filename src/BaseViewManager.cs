@@ -73,6 +73,7 @@ public class BaseViewManager : MonoBehaviour
         else
         {
             IsViewChanging = false;
+            viewObject.SetActive(true);
             _OnShowViewFinished(viewObject);
             if (currentView != null && hidePrevious)
             {
@@ -100,15 +101,18 @@ public class BaseViewManager : MonoBehaviour
         {
             return;
         }
-        // HideAndShowObject reads the Animator, so the object needs one or the coroutine throws.
+        // HideAndShowObject reads the Animator, so an object without one is hidden at once.
         Animator anim = obj.GetComponent<Animator>();
 
         if (anim != null)
         {
             anim.Play("FadeOut");
+            StartCoroutine(HideAndShowObject(anim, false));
         }
-
-        StartCoroutine(HideAndShowObject(anim, false));
+        else
+        {
+            _OnHideViewFinished(obj);
+        }
     }
 
     IEnumerator HideAndShowObject(Animator anim, bool show)
@@ -157,9 +161,12 @@ public class BaseViewManager : MonoBehaviour
         if (anim != null)
         {
             anim.Play("FadeIn");
+            StartCoroutine(HideAndShowObject(anim, true));
         }
-
-        StartCoroutine(HideAndShowObject(anim, true));
+        else
+        {
+            _OnShowViewFinished(obj);
+        }
     }
 
     protected void HideView(GameObject viewObject)

@@ -33,6 +33,8 @@ public class CharacterSelectorUI : MonoBehaviour
 	private void OnDisable ()
 	{
 		ScrollRectCharacterSelect.OnUpdateView -= OnUpdateView;
+		// A disable stops the OpenURL coroutine, so its guard is cleared here.
+		_openURL = null;
 	}
 
 	private void UpdateView ()

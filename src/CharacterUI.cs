@@ -36,6 +36,8 @@ public class CharacterUI : LockUnlockUIElement
 		base.OnEnable ();
 		if (unlockedCharacter.activeSelf) {
 			_selectButton = unlockedCharacter.GetComponent<Button> ();
+			// The toggle in UpdateButtonInteraction starts from false, as after OnDisable.
+			_selectButton.interactable = false;
 		}
 		else if(lockedCharacter.activeSelf)
 		{

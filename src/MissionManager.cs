@@ -28,11 +28,10 @@ public class MissionManager
 	}
 
 	/// <summary>
-	/// Reads the key with a "Level" prefix, so a level named "1" is looked up as
-	/// "Level1:missionName"; callers must pass names that match the key the setter wrote.
+	/// Reads the key "levelName:missionName" that SetMissionCompletedStatus writes.
 	/// </summary>
 	public bool IsMissionCompleted (string levelName, string missionName)
 	{
-		return PlayerPrefs.GetInt ("Level" + levelName + ":" + missionName, 0) == 1;
+		return PlayerPrefs.GetInt (levelName + ":" + missionName, 0) == 1;
 	}
 }

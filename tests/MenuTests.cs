@@ -76,6 +76,8 @@ public class MenuTests : GameTest
         Assert.False(Friends.IsFriendUnlocked(FriendType.RABBIT));
         Assert.Equal(0, Settings.TotalStars);
         Assert.Same(setup.firstLevelMission, MissionManager.Instance.missionsInfo);
+        MissionManager.Instance.SetMissionCompletedStatus("1", "COLLECT_HINKALI");
+        Assert.True(MissionManager.Instance.IsMissionCompleted("1", "COLLECT_HINKALI"));
         Run(2.1f);
         Assert.Equal("Story1", Scene);
 
@@ -106,6 +108,15 @@ public class MenuTests : GameTest
         Assert.Same(m.chapterSelectView, m.currentView);
         Assert.False(m.mainMenuView.activeSelf);
         Assert.True(m.chapterSelectView.activeSelf);
+        var plain = new GameObject("plain");
+        plain.SetActive(false);
+        m.ShowView(plain);
+        MenuScene.Frames(MenuScene.FadeFrames);
+        m.ShowView(m.mainMenuView, false);
+        Assert.Same(m.mainMenuView, m.currentView);
+        Assert.True(m.mainMenuView.activeSelf);
+        Assert.False(plain.activeSelf);
+        m.ShowView(m.chapterSelectView, false);
 
         s.Go(m.ShowLevelSelect);
         Assert.True(m.playButton.gameObject.activeSelf);
@@ -335,6 +346,13 @@ public class MenuTests : GameTest
 
         s.characterScroll.ScrollToRight();
         Run(1.2f);
+        var select = sushi.unlockedCharacter.GetComponent<Button>();
+        Assert.True(select.interactable);
+        s.characterScroll.ScrollToRight();
+        Run(1f);
+        s.characterScroll.ScrollToLeft();
+        Run(1f);
+        Assert.True(select.interactable);
         Assert.False(Cats.IsCharacterNew(Cat.SUSHI_CAT));
         Assert.False(sushi.glowImage.activeSelf);
         Assert.True(Cats.IsCharacterNew(Cat.BROWN_CAT));

@@ -33,6 +33,8 @@ public class BigMama : MonoBehaviour
     {
         _reciever.OnTriggerEnteredTransform -= OnTriggerEntered;
         _reciever.OnTriggerExited -= OnTriggerExited;
+        // Deactivation stops the spawn coroutine, so the next entry must start it again.
+        _spawning = false;
     }
 
     private void SpawnEnemies()

@@ -19,6 +19,8 @@ public class CalloutProperties : MonoBehaviour {
     protected Animator _calloutAnimator;
 
     private Vector2 _calloutPosition;
+    // Counts the bubbles started, so that a bubble's loop ends once a newer one takes over.
+    private int _calloutCount;
 
     /// <summary>
     /// Caches the canvas's starting local position; GetRandomPosition mirrors this, so it must be
@@ -94,6 +96,7 @@ public class CalloutProperties : MonoBehaviour {
     }
 
     private IEnumerator HideCallout(float duration, Vector3 pos) {
+        int count = ++_calloutCount;
         _calloutAnimator.SetTrigger("Enable");
 
         if (IsLocal)
@@ -104,7 +107,7 @@ public class CalloutProperties : MonoBehaviour {
 
             // Keeps following the object after the time runs out until the fade-out animation has
             // brought alpha to zero.
-            while (timeLeft < duration || canvasGroup.alpha > 0f) {
+            while ((timeLeft < duration || canvasGroup.alpha > 0f) && count == _calloutCount) {
                 timeLeft += Time.deltaTime;
 
                 if (!IsLocal)
@@ -122,7 +125,7 @@ public class CalloutProperties : MonoBehaviour {
             // at once.
             yield return new WaitUntil(() => canvasGroup.alpha > 0f);
 
-            while (canvasGroup.alpha > 0f) {
+            while (canvasGroup.alpha > 0f && count == _calloutCount) {
                 if (!IsLocal)
                     calloutCanvas.position = calloutObject.position + pos * calloutObject.localScale.x;
 

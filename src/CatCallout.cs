@@ -104,8 +104,10 @@ public class CatCallout : CalloutProperties {
         if (sprite != null) {
             idleImage.sprite = sprite;
             idleImage.color = color;
-        } else
+        } else {
             idleImage.sprite = idleSprites[anim];
+            idleImage.color = Color.white;
+        }
 
         if (forceToShow) {
             // Forcing first fades the speech bubble out, then opens the idle bubble once that

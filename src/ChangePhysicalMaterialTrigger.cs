@@ -78,7 +78,10 @@ public class ChangePhysicalMaterialTrigger : MonoBehaviour
     {
         for (int i = 0; i < this.meshToChange.Length; i++)
         {
-            this.meshToChange[i].material = this._defaultMeshMaterial[i];
+            if (this.meshToChange[i] != null)
+            {
+                this.meshToChange[i].material = this._defaultMeshMaterial[i];
+            }
         }
         if (ChangePhysicalMaterialTrigger.OnChangePhysicalMaterial != null)
         {
@@ -91,7 +94,10 @@ public class ChangePhysicalMaterialTrigger : MonoBehaviour
     {
         for (int i = 0; i < this.meshToChange.Length; i++)
         {
-            this.meshToChange[i].material = this.materialToSet;
+            if (this.meshToChange[i] != null)
+            {
+                this.meshToChange[i].material = this.materialToSet;
+            }
         }
     }
 
@@ -99,7 +105,7 @@ public class ChangePhysicalMaterialTrigger : MonoBehaviour
     {
         for (int i = 0; i < this.meshToChange.Length; i++)
         {
-            if (this.meshToChange[i].sharedMaterial.Equals(this.materialToSet))
+            if (this.meshToChange[i] != null && this.meshToChange[i].sharedMaterial.Equals(this.materialToSet))
             {
                 return false;
             }

@@ -261,8 +261,9 @@ public class DialogManagerUI : AnimatedTextUI
 		this._secondCharacterObject.SetActive(false);
 		this._currentMainCharacterObject.SetActive(false);
 
+		// Sets the field, not the property, so that the object a door guard has just set stays.
 		if(this.SecondCharacter != CharacterSelectController.CharacterType.DEFAULT_CAT)
-			this.SecondCharacter = CharacterSelectController.CharacterType.DEFAULT_CAT;
+			this._secondCharacter = CharacterSelectController.CharacterType.DEFAULT_CAT;
 
 		if(this._friend != MyFriendsManager.FriendType.NONE)
 			this._friend = MyFriendsManager.FriendType.NONE;

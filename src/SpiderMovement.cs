@@ -64,6 +64,8 @@ public class SpiderMovement : MonoBehaviour
 
     private void OnDisable()
     {
+        trigger.OnTriggerEntered -= PullDownSpider;
+
         if(DG.Tweening.DOTween.IsTweening(_hingeJoint.transform))
         {
             _hingeJoint.transform.DOPause();

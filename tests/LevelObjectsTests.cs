@@ -155,11 +155,14 @@ public class LevelObjectsTests : GameTest
         Assert.Same(blob.transform, eyes.targetObject);
         Run(4.5f);
         Assert.Equal(3, babies());
+        g.SetActive(false); g.SetActive(true);
+        Send(rec, "OnTriggerEnter", blob);
+        Assert.Equal(4, babies());
         Send(rec, "OnTriggerExit", blob);
         Assert.False(anim.GetBool("Chasing"));
         Assert.Null(eyes.targetObject);
         Run(6f);
-        Assert.Equal(3, babies());
+        Assert.Equal(4, babies());
         NoErrors();
     }
 
@@ -167,13 +170,18 @@ public class LevelObjectsTests : GameTest
     public void SpiderDropsOnceThenBobs()
     {
         var g = Go("Spider", active: false);
-        var rec = Add<TriggerReciever>(Go("Zone", g));
+        var rec = Add<TriggerReciever>(Go("Zone"));
         var body = Go("Body", g);
         Add<HingeJoint>(body).connectedAnchor = new Vector3(0f, 4f, 0f);
         var s = Add<SpiderMovement>(g);
         s.trigger = rec; s.middlePoint = Go("Middle", g, y: -3f).transform;
         s.moveDownDuration = 0.8f; s.movingDuration = 1f; s.moveDistance = 0.5f;
         g.SetActive(true);
+        Assert.Equal(2f, body.transform.localPosition.y);
+        g.SetActive(false);
+        Send(rec, "OnTriggerEnter", Blob());
+        Run(2f);
+        rec.gameObject.SetActive(true); g.SetActive(true);
         Assert.Equal(2f, body.transform.localPosition.y);
         Send(rec, "OnTriggerEnter", Add<BoxCollider>(Go("Rock")));
         Assert.True(rec.gameObject.activeSelf);
@@ -381,7 +389,11 @@ public class LevelObjectsTests : GameTest
         var flower = Add<Animation>(Go("Flower"));
         flower.clip = new AnimationClip { length = 1f, wrapMode = WrapMode.PingPong };
         var t = s.Add<AnimationTrigger>("Happy", null, a => { a.stateTrigger = CatStateTrigger.HAPPY; a.calloutText = "Flowers!"; a.lvlElement = flower.gameObject; });
+        var candy = s.Add<AnimationTrigger>("Candy", null, a => { a.stateTrigger = CatStateTrigger.CANDY; a.sprite = Pic(); a.color = Color.red; });
         s.Open();
+        s.Enter(candy); s.Exit(candy);
+        s.cat.Whistling(0);
+        Assert.Equal(Color.white, s.callout.idleImage.color);
         s.Enter(t);
         Assert.True(s.catAnimator.GetBool("Happy") && flower.isPlaying);
         Assert.Equal("Flowers!", s.callout.calluotText.text);
@@ -610,6 +622,7 @@ public class LevelObjectsTests : GameTest
         });
         var candies = new[] { NeededObject.OBJECT_1, NeededObject.OBJETC_2 }.Select(id => s.Add<CandyObject>("Candy", null, c => c.id = id)).ToArray();
         s.Open();
+        dialog.SecondCharacter = Ch.SUSHI_CAT;
         s.Enter(door);
         Assert.True(dialogBox.gameObject.activeSelf);
         Line(false);

@@ -368,7 +368,7 @@ public class LevelTests : GameTest
         var s = new LevelScene();
         var ice = new PhysicMaterial("Ice");
         var terrain = s.Add<MeshCollider>("Terrain", null, m => m.sharedMaterial = new PhysicMaterial("Ground"), new Vector3(0f, -20f, 0f));
-        var zone = s.Add<ChangePhysicalMaterialTrigger>("IceZone", null, z => { z.materialToSet = ice; z.meshToChange = new[] { terrain }; }, new Vector3(5f, 0f, 0f));
+        var zone = s.Add<ChangePhysicalMaterialTrigger>("IceZone", null, z => { z.materialToSet = ice; z.meshToChange = new[] { terrain, null }; }, new Vector3(5f, 0f, 0f));
         var dust = EngineHost.Prefab("Dust");
         dust.AddComponent<ParticleSystem>();
         var sand = s.Add<GroundParticles>("Sand", null, g => g.particles = dust.transform, new Vector3(0f, -20f, 0f));

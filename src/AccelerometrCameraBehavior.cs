@@ -33,9 +33,9 @@ public class AccelerometrCameraBehavior : MonoBehaviour {
     private void Update () {
         // compute camera offsets (Level design restriction).
         _rotationX += (Input.acceleration.y - _startRotationY) * Time.deltaTime * speed;
-        _rotationX = Mathf.Clamp(_rotationX, -offsetX, offsetX);
+        _rotationX = Mathf.Clamp(_rotationX, -offsetY, offsetY);
         _rotationY += (Input.acceleration.x - _startRotationX) * Time.deltaTime * speed;
-        _rotationY = Mathf.Clamp(_rotationY, -offsetY, offsetY);
+        _rotationY = Mathf.Clamp(_rotationY, -offsetX, offsetX);
         // update position.
         _camera.transform.position = _currentPosition + new Vector3(_rotationY, _rotationX, 0);
     }

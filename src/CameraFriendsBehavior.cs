@@ -10,12 +10,17 @@ public class CameraFriendsBehavior : AccelerometrCameraBehavior {
 
     private AudioSource _audioSource;
     private BlurOptimized _blur;
+    private Sequence _seq;
 
     public override void Start() {
         base.Start();
         _blur = _camera.GetComponent<BlurOptimized>();
         _audioSource = _camera.GetComponent<AudioSource>();
         StartCoroutine(Zoom());
+    }
+
+    private void OnDestroy() {
+        if (_seq != null) _seq.Kill();
     }
 
     private void SetBlurSize(float value) {
@@ -27,7 +32,7 @@ public class CameraFriendsBehavior : AccelerometrCameraBehavior {
     /// on it. AutoKill is off so the same sequence can be restarted every cycle.
     /// </summary>
     private IEnumerator Zoom() {
-        Sequence seq = DOTween.Sequence()
+        _seq = DOTween.Sequence()
             .SetAutoKill(false)
             .SetLoops(2, LoopType.Yoyo)
             .Append(_camera.transform.DOLocalMoveZ(maxZoom, 1f))
@@ -46,10 +51,10 @@ public class CameraFriendsBehavior : AccelerometrCameraBehavior {
             // Blur is turned on only for the zoom and turned off after it, so it costs nothing in
             // between.
             _blur.enabled = true;
-            seq.Restart();
+            _seq.Restart();
             _audioSource.Play();
 
-            yield return seq.WaitForCompletion();
+            yield return _seq.WaitForCompletion();
 
             _blur.enabled = false;
         }

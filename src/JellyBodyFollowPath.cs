@@ -37,9 +37,9 @@ public class JellyBodyFollowPath : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.CompareTag("Blob"))
+        if (other.CompareTag("Blob") && !_targetBody)
         {
-            // Each entry starts another coroutine. All of them stop once _targetBody is cleared.
+            // Entries while a body is pushed start nothing more; the push stops once _targetBody is cleared.
             _targetBody = other.GetComponentInParent<UnityJellySprite>();
             StartCoroutine(StartMoveByPath());
         }

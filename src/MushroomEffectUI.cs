@@ -17,10 +17,16 @@ public class MushroomEffectUI : MonoBehaviour
         UpdateView();
     }
 
+    void OnDisable()
+    {
+        _leftTweener.Kill();
+        _rightTweener.Kill();
+    }
+
     void UpdateView()
     {
         // Tweens are kept alive and restarted with a new end colour on each completion, looping
-        // forever.
+        // until the UI is disabled.
         Color endColor = colors[Random.Range(0, colors.Length)];
         
         _leftTweener = leftImage.DOColor(endColor, duration).SetAutoKill(false).OnComplete(

@@ -66,7 +66,7 @@ public class NewFriend : Updater
 
                 RaycastHit hit;
 
-                if (Physics.Raycast(ray, out hit, 20f, _layer))
+                if (Input.touches[i].phase == TouchPhase.Began && Physics.Raycast(ray, out hit, 20f, _layer))
                 {
                     // The tag check alone is not enough, since several friends share the tag; the
                     // collider comparison makes only this friend answer.

@@ -38,7 +38,7 @@ public class TutorialOwl : Updater
                 if (Input.touches[i].phase == TouchPhase.Began)
                 {
 #if !UNITY_EDITOR
-                    if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
+                    if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touches[i].fingerId))
                     {
                         return;
                     }

@@ -430,8 +430,9 @@ public class LevelObjectsTests : GameTest
         s.Enter(hello);
         Assert.True(crown.GetCurrentAnimatorStateInfo(0).IsName("SayHello"));
         s.Enter(path);
-        Run(0.1f);
-        Assert.True(s.Velocity.x > 5f);
+        s.Enter(path);
+        Run(0.02f);
+        Assert.InRange(s.Velocity.x, 5f, 8f);
         s.Exit(exit);
         s.Velocity = Vector3.zero;
         Run(0.1f);
@@ -558,6 +559,14 @@ public class LevelObjectsTests : GameTest
         }
         Assert.Equal("carrot?", rabbit.npcCallout.calluotText.text);
         Assert.True(rabbit.GetComponent<AudioSource>().isPlaying);
+        // A finger resting on the friend answers nothing more.
+        rabbit.GetComponent<AudioSource>().Stop();
+        for (int i = 0; i < 5; i++)
+        {
+            Input.SetTouches(new Touch { position = new Vector2(640f, 360f), phase = TouchPhase.Stationary });
+            EngineHost.Frame();
+        }
+        Assert.False(rabbit.GetComponent<AudioSource>().isPlaying);
         NoErrors();
     }
 
@@ -697,6 +706,13 @@ public class LevelObjectsTests : GameTest
 
         s.Enter(owlTrigger);
         Assert.False(owlTutorial.gameObject.activeSelf);
+        // A finger on a button over the owl presses the button only.
+        var ui = UnityEngine.EventSystems.EventSystem.current.fingersOverGameObject;
+        ui.Add(1);
+        Input.SetTouches(new Touch { fingerId = 1, position = new Vector2(640f, 360f), phase = TouchPhase.Began });
+        Run(0.05f);
+        Assert.False(owlTutorial.gameObject.activeSelf);
+        ui.Clear();
         Input.SetTouches(new Touch { position = new Vector2(640f, 360f), phase = TouchPhase.Began });
         Run(0.05f);
         Assert.True(owlTutorial.gameObject.activeSelf && box.gameObject.activeSelf);

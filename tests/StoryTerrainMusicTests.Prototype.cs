@@ -360,5 +360,8 @@ public partial class StoryTerrainMusicTests
             Assert.Contains(fx.colors, c => Mathf.Abs(c.r - fx.leftImage.color.r) + Mathf.Abs(c.b - fx.leftImage.color.b) < 0.01f);
             Run(0.02f);
         }
+        g.SetActive(false);
+        g.SetActive(true);
+        Assert.Equal(1, DG.Tweening.DOTween.Kill(fx.leftImage));
     }
 }

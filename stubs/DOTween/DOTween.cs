@@ -66,7 +66,8 @@ namespace DG.Tweening
             return new TweenerCore<float>(null, () => startValue, setter, endValue, duration, Lerp.F);
         }
 
-        public static void Kill(object targetOrId, bool complete = false) { Each(targetOrId, t => t.Kill(complete)); }
+        /// Kills the tweens of that target and gives how many there were.
+        public static int Kill(object targetOrId, bool complete = false) { int n = 0; Each(targetOrId, t => { t.Kill(complete); n++; }); return n; }
 
         /// True while a tween of that target (or a sequence holding one) is alive, paused or not.
         public static bool IsTweening(object targetOrId) { return tweens.Exists(t => t.active && t.Has(targetOrId)); }

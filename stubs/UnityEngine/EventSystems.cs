@@ -18,13 +18,16 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>Host: what IsPointerOverGameObject() returns (a pointer over UI).</summary>
+        /// <summary>Host: what IsPointerOverGameObject() returns (the mouse over UI).</summary>
         public bool pointerOverGameObject;
+        /// <summary>Host: the fingers (Touch.fingerId) over UI, for IsPointerOverGameObject(fingerId).</summary>
+        public readonly List<int> fingersOverGameObject = new List<int>();
 
         void OnEnable() { live.Remove(this); live.Add(this); }
         void OnDisable() { live.Remove(this); }
 
         public bool IsPointerOverGameObject() { return pointerOverGameObject; }
+        public bool IsPointerOverGameObject(int pointerId) { return pointerId < 0 ? pointerOverGameObject : fingersOverGameObject.Contains(pointerId); }
         public void SetSelectedGameObject(GameObject selected) { }
     }
 

@@ -36,4 +36,9 @@ public class AchievementManagerUI : MonoBehaviour
         UM_GameServiceManager.OnPlayerConnected -= new Action(this.OnPlayerConnected);
         this.UpdateView();
     }
+
+    private void OnDestroy()
+    {
+        UM_GameServiceManager.OnPlayerConnected -= new Action(this.OnPlayerConnected);
+    }
 }

@@ -341,14 +341,14 @@ public class GameSettingsManager
     }
 
     /// <summary>
-    /// If the tilt key exists but holds 0, buttons are switched on. If the key does not exist,
-    /// nothing changes.
+    /// If the tilt key exists but holds 0 and the new control system is off, buttons are switched
+    /// on. If the key does not exist, nothing changes.
     /// </summary>
     public void CheckControllSettings()
     {
         if (PlayerPrefs.HasKey("accelerometer"))
         {
-            if (IsAccelerometerInput) { return; }
+            if (IsAccelerometerInput || IsNewControlSystemInput) { return; }
             SetButtonsInput(1);
         }
     }

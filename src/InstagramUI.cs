@@ -51,6 +51,7 @@ public class InstagramUI : MonoBehaviour
         }
         else if (_filesCount != scrollRect.content.childCount - 1)
         {
+            DeleteInstantiatedPhotoes();
             LoadInstagramScreenshots();
         }
 	}
@@ -59,6 +60,7 @@ public class InstagramUI : MonoBehaviour
     {
         for (var i = 1; i < scrollRect.content.childCount; i++)
         {
+            Destroy(scrollRect.content.GetChild(i).GetComponent<ScreenshotProperties>().image.texture);
             Destroy(scrollRect.content.GetChild(i).gameObject);
         }
     }

@@ -24,10 +24,12 @@ public class LanguageOptionsUI : MonoBehaviour {
 	public void SelectLanguage(LanguageItemUI item) {
 		// Selecting the already active language does nothing, so the stored setting is not
 		// rewritten.
-		if (_currentLanguage.language == item.language) {
+		if (_currentLanguage && _currentLanguage.language == item.language) {
 			return;
 		}
-		_currentLanguage.isSelectedObject.SetActive(false);
+		if (_currentLanguage) {
+			_currentLanguage.isSelectedObject.SetActive(false);
+		}
 		_currentLanguage = item;
 		_currentLanguage.isSelectedObject.SetActive(true);
 		LocalizationManager.Instance.CurrentLanguage = (int)_currentLanguage.language;

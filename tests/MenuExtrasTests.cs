@@ -130,8 +130,15 @@ public class MenuExtrasTests : GameTest
         feed.gameObject.SetActive(true);
         EngineHost.Frame();
         Assert.Equal(2, content.childCount);
+        var old = content.GetChild(1).GetComponent<ScreenshotProperties>().image.texture;
+        feed.gameObject.SetActive(false);
+        Png("beach", 2, 2);
+        feed.gameObject.SetActive(true);
+        EngineHost.Frame();
+        Assert.Equal((3, true), (content.childCount, old == null));
         feed.gameObject.SetActive(false);
         File.Delete(Path.Combine(dataPath, "level_2.png"));
+        File.Delete(Path.Combine(dataPath, "beach.png"));
         feed.gameObject.SetActive(true);
         EngineHost.Frame();
         Assert.Equal(1, content.childCount);
@@ -196,6 +203,15 @@ public class MenuExtrasTests : GameTest
         service.SubmitScore("level1", 42, true);
         menu.ShowLeaderboardsUI();
         Assert.True(Logged("level1: 42"));
+
+        Restart();
+        manager = Go("achievementView", null, false).AddComponent<AchievementManagerUI>();
+        manager.connectedState = Go("connected", manager);
+        manager.disconnectedState = Go("disconnected", manager);
+        manager.gameObject.SetActive(true);
+        manager.ConnectToGameCenter();
+        UnityEngine.Object.Destroy(manager.gameObject);
+        EngineHost.Frame();
     }
 
     [Fact]
@@ -260,6 +276,12 @@ public class MenuExtrasTests : GameTest
         panel.SetActive(false);
         var s = GameSettingsManager.Instance;
         Assert.Equal((false, false, true), (s.IsAccelerometerInput, s.IsButtonsInput, s.IsNewControlSystemInput));
+        s.LockAllElements();
+        s.SetFirstStoryIsShown();
+        PlayerPrefs.DeleteKey("Chapter6");
+        Make<GameSetup>();
+        EngineHost.Frame();
+        Assert.Equal((false, false, true), (s.IsAccelerometerInput, s.IsButtonsInput, s.IsNewControlSystemInput));
 
         var pause = Go("Options", null, false);
         var options = pause.AddComponent<OptionsUI>();
@@ -301,6 +323,15 @@ public class MenuExtrasTests : GameTest
         Assert.Equal((int)SystemLanguage.Russian, LocalizationManager.Instance.CurrentLanguage);
         Assert.Equal("Загрузка...", LocalizationManager.Instance.LocalizedText("loading"));
         Assert.Equal((int)SystemLanguage.Russian, PlayerPrefs.GetInt("Language"));
+
+        list = Go("LanguagesMenu", null, false);
+        ui = list.AddComponent<LanguageOptionsUI>();
+        en = Language(list, SystemLanguage.English);
+        typeof(LanguageOptionsUI).GetField("_languages", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, new[] { en });
+        list.SetActive(true);
+        EngineHost.Frame();
+        ui.SelectLanguage(en);
+        Assert.Equal((true, (int)SystemLanguage.English), (en.isSelectedObject.activeSelf, LocalizationManager.Instance.CurrentLanguage));
     }
 
     [Fact]

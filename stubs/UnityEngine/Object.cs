@@ -119,6 +119,9 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => ReferenceEquals(i.mb, this) && i.name == methodName);
     }
 
+    /// <summary>Thrown, as in Unity, when a destroyed object is used.</summary>
+    public class MissingReferenceException : SystemException { public MissingReferenceException(string message) : base(message) { } }
+
     /// <summary>A node of the scene: components, a transform, active state.</summary>
     public sealed class GameObject : Object
     {
@@ -152,6 +155,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
             if (self == value) return;
             bool was = activeInHierarchy;
             self = value;

@@ -423,6 +423,11 @@ public class GameMenuBehaviour : Updater
 
         while (time < duration)
         {
+            // A pause takes over the time scale; unpausing sets it back to 1.
+            if (Paused)
+            {
+                yield break;
+            }
             time += Time.unscaledDeltaTime;
 
             if (time >= duration)

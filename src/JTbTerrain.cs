@@ -377,7 +377,7 @@ public class JTbTerrain : MonoBehaviour
                         current = 0;
                         if (currentRuns.Count > 0)
                         {
-                            for (var j1 = currentRuns[currentRuns.Count - 1]; j1 < i; j1++)
+                            for (var j1 = currentRuns[currentRuns.Count - 1] + 1; j1 < i; j1++)
                             {
                                 currentRuns.Add(j1);
                                 currentLength += edges[j1].Length;
@@ -825,9 +825,12 @@ public class JTbTerrain : MonoBehaviour
 
                 // Submeshes are kept apart so each uses its own material.
                 mesh.CombineMeshes(combine, false);
+                Destroy(terrainMesh);
+                Destroy(outlineMesh);
             }
             else
             {
+                Destroy(mesh);
                 mesh = terrainMesh;
             }
 
@@ -876,6 +879,7 @@ public class JTbTerrain : MonoBehaviour
                 }
                 colMesh.vertices = colVert;
                 colMesh.SetTriangles(colTri, 0);
+                Destroy(Collider3D.sharedMesh);
                 Collider3D.sharedMesh = colMesh;
             }
         }

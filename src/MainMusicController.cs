@@ -42,9 +42,10 @@ public class MainMusicController : MonoBehaviour {
 
 	private void ChangeMusic ( AudioClip clip ) {
 		_audioSource.Stop();
-		// Main music resumes where it was left; any other clip starts from the beginning.
-		_audioSource.timeSamples = _mainMusic == clip ? _mainMusicPlaybackTime : 0;
+		// Assigning the clip rewinds it, so the position is set after it. Main music resumes
+		// where it was left; any other clip starts from the beginning.
 		_audioSource.clip = clip;
+		_audioSource.timeSamples = _mainMusic == clip ? _mainMusicPlaybackTime : 0;
 		_audioSource.Play();
 	}
 }

@@ -90,6 +90,7 @@ public class PlayerBehaviour : Updater
 
     private IEnumerator _growUpEnumerator;
     private IEnumerator _growDownEnumerator;
+    private bool _growingDown;
 
     private IEnumerator _idleTooLongEnumerator;
     private float _lastTimeIdle;
@@ -326,7 +327,9 @@ public class PlayerBehaviour : Updater
             {
                 Ray ray = Camera.main.ScreenPointToRay(Input.touches[i].position);
                 RaycastHit hitInfo;
-                if (Physics.Raycast(ray, out hitInfo, 20f, _layerForTap)
+                // Only a new touch counts as a tap; a finger resting on the cat does not.
+                if (Input.touches[i].phase == TouchPhase.Began
+                    && Physics.Raycast(ray, out hitInfo, 20f, _layerForTap)
                     && hitInfo.collider.CompareTag("Blob"))
                 {
                     if (_idleTooLongEnumerator != null)
@@ -471,6 +474,11 @@ public class PlayerBehaviour : Updater
     {
         yield return new WaitForSeconds(0.35f);
         _audioSource.PlayOneShot(growUpSound);
+        // A shrink already under way finishes first, so the grow starts from its new baseline.
+        while (_growingDown)
+        {
+            yield return null;
+        }
 
         float scaleRatio = 0f;
         float keyTime = scaleCurve.keys[scaleCurve.keys.Length - 1].time;
@@ -547,8 +555,14 @@ public class PlayerBehaviour : Updater
     {
         float scaleRatio = 0f;
         _audioSource.PlayOneShot(growUpSound);
-        _scaleTime = 0f;
         yield return new WaitForSeconds(0.5f);
+        // Likewise a grow under way finishes first; the two never drive the scale together.
+        while (_growUpEnumerator != null)
+        {
+            yield return null;
+        }
+        _growingDown = true;
+        _scaleTime = 0f;
         while (_scaleTime <= scaleCurve.keys[scaleCurve.keys.Length - 1].time)
         {
             _scaleTime += Time.deltaTime;
@@ -564,6 +578,7 @@ public class PlayerBehaviour : Updater
             yield return null;
         }
         _startScale -= scaleCurve.keys[scaleCurve.keys.Length - 1].value;
+        _growingDown = false;
         rayDistance -= 0.1f;
         eyesTransform.localPosition -= Vector3.up * 0.05f;        
         ChangeCatSprite();

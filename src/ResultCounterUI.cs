@@ -37,8 +37,9 @@ public class ResultCounterUI : MonoBehaviour
         // target 500, one second in shows 250.
         for (float timer = 0; timer < duration; timer += Time.unscaledDeltaTime) {
             float progress = timer / duration;
-            score = (int) Mathf.Lerp(start, target, progress);
-            scoreText.text = score.ToString();
+            // Kept local, so score stays the target for the count on the next enable.
+            int shown = (int) Mathf.Lerp(start, target, progress);
+            scoreText.text = shown.ToString();
             yield return null;
         }
         // The loop stops before progress reaches 1, so the exact target is set here.

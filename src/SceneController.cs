@@ -4,9 +4,8 @@ public class SceneController : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		// GetKey holds true every frame the key is down, so the load may be requested more than
-		// once.
-		if(Input.GetKey(KeyCode.Escape)){
+		// GetKeyDown is true only in the frame the key is pressed, so one press loads once.
+		if(Input.GetKeyDown(KeyCode.Escape)){
 			Application.LoadLevel(0);
 		}
 	}

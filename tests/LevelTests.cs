@@ -98,6 +98,10 @@ public class LevelTests : GameTest
         Run(1);
         Assert.Equal("1", Shown(s.pause.hinkaliCount));
         Assert.Equal("1", Shown(s.pause.bugsCount));
+        s.pause.bugsCount.gameObject.SetActive(false);
+        s.pause.bugsCount.gameObject.SetActive(true);
+        Run(1);
+        Assert.Equal("1", Shown(s.pause.bugsCount));
         Assert.Equal(new[] { "Collect 2 dumplings", "Catch 1 bugs", "" }, s.pause.missionsText.Select(t => t.text));
         Assert.Equal(new[] { false, true, false }, Active(s.pause.missionsCompletedStatus));
     }
@@ -297,6 +301,10 @@ public class LevelTests : GameTest
         s.Hit(enemy, Vector3.zero, Vector3.up);
         Assert.Equal(5, s.stats.HinkaliCount);
         Assert.Equal(2, Count("LostHinkali(Clone)"));
+        Run(0.6f);
+        s.Enter(dumpling);
+        Run(2);
+        Near(1.6f, s.body.transform.localScale.x, 0.001f);
     }
 
     [Theory]
@@ -339,6 +347,9 @@ public class LevelTests : GameTest
             p.pushPower = 5f;
         });
         s.Open();
+        Input.SetTouches(new Touch { position = new Vector2(640f, 360f), phase = TouchPhase.Stationary });
+        EngineHost.Frame();
+        Assert.False(s.catAnimator.GetBool("Meowing"));
         Input.SetTouches(new Touch { position = new Vector2(640f, 360f) });
         EngineHost.Frame();
         Assert.True(s.catAnimator.GetBool("Meowing"));

@@ -256,6 +256,16 @@ public partial class StoryTerrainMusicTests : GameTest
             var outward = (cv[ct[i]] + cv[ct[i + 1]] + cv[ct[i + 2]]) / 3 - new Vector3(2, 2, 0);
             Assert.True(Vector3.Dot(Vector3.Cross(cv[ct[i + 1]] - cv[ct[i]], cv[ct[i + 2]] - cv[ct[i]]), outward) > 0);
         }
+        // A top with a short notch: one run of four edges, the notch bridged, no edge twice.
+        var notched = new[] { new Vector2(0, 0), new Vector2(6, 0), new Vector2(6, 4), new Vector2(4, 4), new Vector2(3.8f, 3.6f), new Vector2(3.6f, 4), new Vector2(0, 4) };
+        var oldCollider = t.Collider3D.sharedMesh;
+        t.Vertices.Clear();
+        t.Vertices.AddRange(reversed ? notched.Reverse() : notched);
+        t.Rebuild();
+        EngineHost.Frame();
+        Assert.True(oldCollider == null);
+        var m2 = t.GetComponent<MeshFilter>().sharedMesh;
+        Assert.True(Areas(m2.vertices, m2.GetTriangles(1))[0] < 0);
     }
 
     [Fact]

@@ -20,7 +20,9 @@ namespace UnityEngine
     /// <summary>Playing lasts the clip's length on unscaled (real-time) clock, or forever when looping; one-shots count as playing too.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
+        AudioClip _clip;
+        /// <summary>As in Unity, assigning a clip stops the clip playing and rewinds it.</summary>
+        public AudioClip clip { get { return _clip; } set { _clip = value; _playing = false; _stoppedSamples = 0; } }
         public float volume = 1f;
         public bool loop;
         bool _playing;

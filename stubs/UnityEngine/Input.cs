@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum KeyCode { None = 0, Escape = 27 }
-    public enum TouchPhase { Began }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {

@@ -32,8 +32,9 @@ public class MainMusicController : MonoBehaviour {
 
 	private void OnMushroomFound ( bool value ) {
 		if ( value ) {
-			// The main music's position is saved only when switching to the mushroom music.
-			_mainMusicPlaybackTime = _audioSource.timeSamples;
+			// The main music's position is saved only when switching from it to the mushroom music.
+			if ( _audioSource.clip == _mainMusic )
+				_mainMusicPlaybackTime = _audioSource.timeSamples;
 			ChangeMusic( mushroomMusic );
 		} else {
 			ChangeMusic( _mainMusic );

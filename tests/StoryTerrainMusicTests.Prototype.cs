@@ -222,7 +222,12 @@ public partial class StoryTerrainMusicTests
         Assert.Same(music.mushroomMusic, src.clip);
         Assert.True(src.isPlaying);
         Assert.InRange(src.timeSamples, 0, 100);
-        Run(1.02f);
+        Run(0.5f);
+        var again = Make<MushroomBehavior>(); // eaten while the first one works
+        again.gameObject.AddComponent<SphereCollider>();
+        again.effectDuration = 0.5f;
+        Eat(again);
+        Run(0.52f);
         Assert.Same(main, src.clip);
         Assert.True(src.isPlaying);
         Assert.InRange(src.timeSamples, 44100 * 2, 44100 * 2.1f);

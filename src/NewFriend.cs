@@ -18,7 +18,7 @@ public class NewFriend : Updater
 
     private BoxCollider _boxCollider;
 
-    private int _layer;
+    private int _layerForTap;
 
     private BlobEyes _blobEyes;
 
@@ -29,7 +29,7 @@ public class NewFriend : Updater
     private void Start()
     {
         // Mask for the OnlyPlayerCollision layer alone; the "& ~1" clears the Default layer bit.
-        _layer = (1 << LayerMask.NameToLayer("OnlyPlayerCollision")) & ~1;
+        _layerForTap = (1 << LayerMask.NameToLayer("OnlyPlayerCollision")) & ~1;
 
         _boxCollider = GetComponent<BoxCollider>();
 
@@ -66,7 +66,7 @@ public class NewFriend : Updater
 
                 RaycastHit hit;
 
-                if (Input.touches[i].phase == TouchPhase.Began && Physics.Raycast(ray, out hit, 20f, _layer))
+                if (Input.touches[i].phase == TouchPhase.Began && Physics.Raycast(ray, out hit, 20f, _layerForTap))
                 {
                     // The tag check alone is not enough, since several friends share the tag; the
                     // collider comparison makes only this friend answer.

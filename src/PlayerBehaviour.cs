@@ -696,10 +696,10 @@ public class PlayerBehaviour : Updater
                 // cat away, with no dumpling lost.
                 if (IsJumping)
                 {
-                    FlyingEnemyBehavior f = jellyCollision.Collision.gameObject.GetComponentInParent<FlyingEnemyBehavior>();
-                    if (f != null)
+                    FlyingEnemyBehavior enemy = jellyCollision.Collision.gameObject.GetComponentInParent<FlyingEnemyBehavior>();
+                    if (enemy != null)
                     {
-                        f.HittedState(body.CentralPoint.Body3D.velocity.normalized);
+                        enemy.HittedState(body.CentralPoint.Body3D.velocity.normalized);
                     }                    
                     body.AddForce(-body.CentralPoint.Body3D.velocity.normalized * 1500f);
                     PlayHittedStateAnimations(true);

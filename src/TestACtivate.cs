@@ -24,7 +24,7 @@ public class TestACtivate : MonoBehaviour
         _meshFromSprite = new Mesh();
         // Sprite vertices are 2D, so the cast sets z to 0. Triangle indices widen from ushort to
         // int.
-        _meshFromSprite.vertices = System.Array.ConvertAll(sprite.vertices, i => (Vector3)i);
+        _meshFromSprite.vertices = System.Array.ConvertAll(sprite.vertices, vertex => (Vector3)vertex);
         _meshFromSprite.uv = sprite.uv;
         _meshFromSprite.triangles = System.Array.ConvertAll(sprite.triangles, i => (int)i);
 

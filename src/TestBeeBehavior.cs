@@ -93,10 +93,10 @@ public class TestBeeBehavior : Updater
     {
         facingRight = !facingRight;
 
-        var temp = transform.localScale;
+        var scale = transform.localScale;
 
-        temp.x *= -1f;
+        scale.x *= -1f;
 
-        transform.localScale = temp;
+        transform.localScale = scale;
     }
 }

@@ -1,5 +1,4 @@
 using SA.Common.Pattern;
-using System;
 using UnityEngine;
 
 public class AchievementManagerUI : MonoBehaviour
@@ -27,18 +26,18 @@ public class AchievementManagerUI : MonoBehaviour
         {
             Singleton<UM_GameServiceManager>.Instance.Connect();
             // The handler removes itself on the first connection and then refreshes the view.
-            UM_GameServiceManager.OnPlayerConnected += new Action(this.OnPlayerConnected);
+            UM_GameServiceManager.OnPlayerConnected += this.OnPlayerConnected;
         }
     }
 
     private void OnPlayerConnected()
     {
-        UM_GameServiceManager.OnPlayerConnected -= new Action(this.OnPlayerConnected);
+        UM_GameServiceManager.OnPlayerConnected -= this.OnPlayerConnected;
         this.UpdateView();
     }
 
     private void OnDestroy()
     {
-        UM_GameServiceManager.OnPlayerConnected -= new Action(this.OnPlayerConnected);
+        UM_GameServiceManager.OnPlayerConnected -= this.OnPlayerConnected;
     }
 }

@@ -42,7 +42,7 @@ public class ChapterSelectorUI : MonoBehaviour
             {
                 if (_chaptersUI[i].lockedText && _chaptersUI[i].lockedRect.gameObject.activeSelf)
                 {
-                    _chaptersUI[i].lockedText.text = string.Format(LocalizationManager.Instance.LocalizedText("collect_to_unlock"), _chaptersUI[i].starsToUnlock, LocalizationManager.Instance.LocalizedText("chapter" + 6 + "_name"));
+                    _chaptersUI[i].lockedText.text = string.Format(LocalizationManager.Instance.LocalizedText("collect_to_unlock"), _chaptersUI[i].starsToUnlock, LocalizationManager.Instance.LocalizedText("chapter" + (int)ChapterID.CHAPTER_6 + "_name"));
                     if (_chaptersUI[i].starsUnlockCount)
                     {
                         _chaptersUI[i].starsUnlockCount.text = string.Format("{0}/{1}", GameSettingsManager.Instance.TotalStars.ToString(), _chaptersUI[i].starsToUnlock);

@@ -160,7 +160,7 @@ public class CharacterSelectController
         {
             // Existing entries keep their value, so unlocked characters stay unlocked. Missing
             // ones are registered as locked.
-            if (PlayerPrefs.HasKey(chars[i])) { continue; }
+            if (!PlayerPrefs.HasKey(chars[i]))
             {
                 PlayerPrefs.SetInt(chars[i], 0);
             }

@@ -140,13 +140,10 @@ public class ChaptersController
 	public int GetTotalStars(int chapterIndex)
 	{
         int totalStars = 0;
-		int i1;
-		int l;
 
-		for (i1 = 0; i1 < LevelsController.levels; i1++)
+		for (int i = 0; i < LevelsController.levels; i++)
 		{
-			l = i1 + 1;
-			totalStars += LevelsController.Instance.GetStarsOfLevel(chapterIndex, l);
+			totalStars += LevelsController.Instance.GetStarsOfLevel(chapterIndex, i + 1);
 		}
         return totalStars;
     }

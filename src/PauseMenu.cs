@@ -28,14 +28,14 @@ public class PauseMenu : MonoBehaviour
 
 	private void Start()
 	{
-		int num = 0;
+		int i = 0;
 		foreach (KeyValuePair<MissionType, Mission> mission in StatisticsManager.Instance.missions)
 		{
 			// missionsText and missionsCompletedStatus need at least as many entries as there are
 			// missions, and each row index matches missionsInfo at the same index.
-			missionsText[num].text = string.Format(mission.Value.missionText, mission.Value.missionValue);
-			missionsCompletedStatus[num].gameObject.SetActive(StatisticsManager.Instance.CompletedMissions.Contains(MissionManager.Instance.missionsInfo[num].missionType));
-			num++;
+			missionsText[i].text = string.Format(mission.Value.missionText, mission.Value.missionValue);
+			missionsCompletedStatus[i].gameObject.SetActive(StatisticsManager.Instance.CompletedMissions.Contains(MissionManager.Instance.missionsInfo[i].missionType));
+			i++;
 		}
 		UpdateView();
 		_started = true;

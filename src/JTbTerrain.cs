@@ -357,10 +357,10 @@ public class JTbTerrain : MonoBehaviour
             var leftCapScale = GetTextureScale(skin.OutlineAtlasTexture, leftCapSegment);
             var rightCapScale = GetTextureScale(skin.OutlineAtlasTexture, rightCapSegment);
 
-            var fQuad = false;
-            var sQuad = false;
+            var usesFirstEdge = false;
+            var usesLastEdge = false;
             sequences.Clear();
-            var current = 0f;
+            var gapLength = 0f;
             var currentLength = 0f;
             var currentRuns = new List<int>();
             for (int i = 0; i < edges.Length; i++)
@@ -372,9 +372,9 @@ public class JTbTerrain : MonoBehaviour
                 {
                     // A valid edge after a gap joins the gap edges onto the open run, bridging
                     // short stretches that face the wrong way.
-                    if (current > 0)
+                    if (gapLength > 0)
                     {
-                        current = 0;
+                        gapLength = 0;
                         if (currentRuns.Count > 0)
                         {
                             for (var j1 = currentRuns[currentRuns.Count - 1] + 1; j1 < i; j1++)
@@ -389,7 +389,7 @@ public class JTbTerrain : MonoBehaviour
                 }
                 else
                 {
-                    current += edge.Length;
+                    gapLength += edge.Length;
                     // A run shorter than the band's thickness (1 / mainScale.y) is dropped once an
                     // unfitting edge follows it.
                     if (currentLength * mainScale.y < 1f)
@@ -398,7 +398,7 @@ public class JTbTerrain : MonoBehaviour
                         currentLength = 0;
                     }
                     // A gap longer than the band's thickness closes the current run.
-                    if (current * mainScale.y > 1f && currentRuns.Count > 0)
+                    if (gapLength * mainScale.y > 1f && currentRuns.Count > 0)
                     {
                         sequences.Add(currentRuns.ToList());
                         currentRuns.Clear();
@@ -421,17 +421,17 @@ public class JTbTerrain : MonoBehaviour
             {
                 foreach (var i in run)
                 {
-                    fQuad = fQuad || i == 0;
-                    sQuad = sQuad || i == edges.Length - 1;
+                    usesFirstEdge = usesFirstEdge || i == 0;
+                    usesLastEdge = usesLastEdge || i == edges.Length - 1;
                 }
             }
-            var joinEnds = fQuad && sQuad;
+            var joinEnds = usesFirstEdge && usesLastEdge;
 
             if (sequences.Count == 0)
             {
                 continue;
             }
-            var alpha = 1f / mainScale.y;
+            var thickness = 1f / mainScale.y;
             vertexSequences.Clear();
             var vs = new VertexSequence { Vertices = new List<Vertex>() };
             foreach (var run in sequences)
@@ -464,8 +464,8 @@ public class JTbTerrain : MonoBehaviour
 
                     // Displacement shifts the band along the normal, in units of half its
                     // thickness.
-                    var a = nA * (alpha * .5f * outline.Displacement);
-                    var b = nB * (alpha * .5f * outline.Displacement);
+                    var a = nA * (thickness * .5f * outline.Displacement);
+                    var b = nB * (thickness * .5f * outline.Displacement);
 
                     var v = edge.StartPosition + a;
                     var v2 = edge.EndPosition + b;
@@ -693,8 +693,8 @@ public class JTbTerrain : MonoBehaviour
 
                     // Each vertex becomes an outer and an inner point half the band thickness from
                     // the centre line. The outer one takes the rect's top v.
-                    vertecies.Add(vertex.Position + vertex.Normal * (alpha * .5f));
-                    vertecies.Add(vertex.Position - vertex.Normal * (alpha * .5f));
+                    vertecies.Add(vertex.Position + vertex.Normal * (thickness * .5f));
+                    vertecies.Add(vertex.Position - vertex.Normal * (thickness * .5f));
                 }
             }
         }
@@ -810,13 +810,13 @@ public class JTbTerrain : MonoBehaviour
 
             terrainMesh.normals = normals;
 
-            bool clock;
+            bool clockwise;
 
             // The winding reported here drives both the outline and the collider faces.
-            terrainMesh.SetTriangles(JTbTriangulator.Triangulate(vertices, out clock), 0);
+            terrainMesh.SetTriangles(JTbTriangulator.Triangulate(vertices, out clockwise), 0);
             if (skin.Outlines.Count > 0 && skin.OutlineAtlasTexture)
             {
-                var outlineMesh = BuildOutline(vertices, clock, skin);
+                var outlineMesh = BuildOutline(vertices, clockwise, skin);
 
                 var combine = new[] {
                     new CombineInstance() {mesh = terrainMesh, transform = Matrix4x4.identity},
@@ -857,7 +857,7 @@ public class JTbTerrain : MonoBehaviour
                     var id = i * 2;
                     // Winding follows the fill's order so side faces point the same way for either
                     // orientation.
-                    if (clock)
+                    if (clockwise)
                     {
                         colTri[j] = id + 2;
                         colTri[j + 1] = id + 1;

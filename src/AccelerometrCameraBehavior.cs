@@ -10,7 +10,7 @@ public class AccelerometrCameraBehavior : MonoBehaviour {
     public float speed = 10;
     protected Camera _camera;
 
-    private Vector3 _currentPosition = Vector3.zero;
+    private Vector3 _startPosition = Vector3.zero;
     private float _rotationX;
     private float _rotationY;
 
@@ -24,7 +24,7 @@ public class AccelerometrCameraBehavior : MonoBehaviour {
     public virtual void Start () {
         _camera = Camera.main;
         _camera.transparencySortMode = TransparencySortMode.Orthographic;
-        _currentPosition = _camera.transform.position;
+        _startPosition = _camera.transform.position;
         // Tilt is measured against the pose held at Start, not against level.
         _startRotationX = Input.acceleration.x;
         _startRotationY = Input.acceleration.y;
@@ -37,7 +37,7 @@ public class AccelerometrCameraBehavior : MonoBehaviour {
         _rotationY += (Input.acceleration.x - _startRotationX) * Time.deltaTime * speed;
         _rotationY = Mathf.Clamp(_rotationY, -offsetX, offsetX);
         // update position.
-        _camera.transform.position = _currentPosition + new Vector3(_rotationY, _rotationX, 0);
+        _camera.transform.position = _startPosition + new Vector3(_rotationY, _rotationX, 0);
     }
 
 }

@@ -51,7 +51,7 @@ public class HideZoneTrigger : MonoBehaviour
             {
                 this._terrainMaterials[i].DOKill(false);
             }
-            TweenSettingsExtensions.SetEase<Tweener>(this._terrainMaterials[i].DOFade(alpha, this.fadeDuration), Ease.Linear);
+            this._terrainMaterials[i].DOFade(alpha, this.fadeDuration).SetEase(Ease.Linear);
         }
     }
 }

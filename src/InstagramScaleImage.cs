@@ -37,25 +37,25 @@ public class InstagramScaleImage : MonoBehaviour
 	/// Parent, place among its siblings and local position are stored so EndPhotoZooming can put
 	/// the photo back.
 	/// </summary>
-	void OnPhotoSelected(RectTransform transform)
+	void OnPhotoSelected(RectTransform photo)
 	{
-		_previousParent = transform.parent;
-		_previousSiblingIndex = transform.GetSiblingIndex();
-		_previousPosition = transform.localPosition;
+		_previousParent = photo.parent;
+		_previousSiblingIndex = photo.GetSiblingIndex();
+		_previousPosition = photo.localPosition;
 
         // Disabled so taps on the zoomed photo do not select it again.
-        transform.GetComponent<Button>().interactable = false;
+        photo.GetComponent<Button>().interactable = false;
 
-        transform.gameObject.AddComponent<PhotoZoomPinch>();
+        photo.gameObject.AddComponent<PhotoZoomPinch>();
 
         scrollRect.gameObject.SetActive(true);
-        transform.SetParent(scrollRect.transform);
-        scrollRect.content = transform;
+        photo.SetParent(scrollRect.transform);
+        scrollRect.content = photo;
 
         // SetUpdate(true) keeps these tweens running on unscaled time, even when timeScale is
         // zero.
         _backgroundImage.DOFade(0.75f, fadeDuration).SetUpdate(true);
-        transform.DOScale(1.7f, fadeDuration).SetUpdate(true);
+        photo.DOScale(1.7f, fadeDuration).SetUpdate(true);
 	}
 
     /// <summary>

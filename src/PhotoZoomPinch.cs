@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// This adds pinch zoom to a RawImage inside a ScrollRect. Drags with fewer than two fingers are
 /// passed to the ScrollRect for panning.
 /// </summary>
-public class PhotoZoomPinch : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerUpHandler, IBeginDragHandler, IEndDragHandler, IEventSystemHandler
+public class PhotoZoomPinch : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerUpHandler, IBeginDragHandler, IEndDragHandler
 {
 	public float maxScale = 2.5f;
 

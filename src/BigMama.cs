@@ -56,7 +56,7 @@ public class BigMama : MonoBehaviour
         // loop ends; no further enemy spawns.
         while (_spawning)
         {
-            var enemy = Instantiate(enemyPrefab, transform.position, Quaternion.identity);
+            Instantiate(enemyPrefab, transform.position, Quaternion.identity);
 
             yield return new WaitForSeconds(waveDelay);
         }

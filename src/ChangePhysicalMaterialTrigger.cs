@@ -53,10 +53,9 @@ public class ChangePhysicalMaterialTrigger : MonoBehaviour
         {
             if (!this.CanSetMaterial() && this.leftSideExit)
             {
-                bool verticalCheck = this.verticalCheck;
                 // Restores only when the Blob leaves left of the trigger, or above it with
                 // verticalCheck; the block below mirrors this for the right or lower side.
-                if ((verticalCheck ? (other.transform.position.y > base.transform.position.y) : (other.transform.position.x < base.transform.position.x)))
+                if (this.verticalCheck ? (other.transform.position.y > base.transform.position.y) : (other.transform.position.x < base.transform.position.x))
                 {
                     this.SetDefaultMaterial();
                     return;
@@ -64,8 +63,7 @@ public class ChangePhysicalMaterialTrigger : MonoBehaviour
             }
             if (!this.CanSetMaterial() && !this.leftSideExit)
             {
-                bool flag = this.verticalCheck;
-                if ((flag ? (other.transform.position.y < base.transform.position.y) : (other.transform.position.x > base.transform.position.x)))
+                if (this.verticalCheck ? (other.transform.position.y < base.transform.position.y) : (other.transform.position.x > base.transform.position.x))
                 {
                     this.SetDefaultMaterial();
                     return;

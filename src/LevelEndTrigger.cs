@@ -49,6 +49,5 @@ public class LevelEndTrigger : MonoBehaviour
     {
         yield return new WaitForSeconds(UnityEngine.Random.value);
         obj.SetActive(true);
-        yield break;
     }
 }

@@ -28,7 +28,7 @@ public class TutorialManager : MonoBehaviour
             {
                 // Handlers added here are removed in OnDisable, so a disabled manager receives no
                 // tutorial callbacks.
-                this.tutorInfos[i].tutorTrigger.OnTutorialTriggerCallback += new Callback<TutorialTrigger, float>(this.OnTutorialTriggerCallback);
+                this.tutorInfos[i].tutorTrigger.OnTutorialTriggerCallback += this.OnTutorialTriggerCallback;
             }
         }
     }
@@ -39,7 +39,7 @@ public class TutorialManager : MonoBehaviour
         {
             if (this.tutorInfos[i].tutorTrigger != null)
             {
-                this.tutorInfos[i].tutorTrigger.OnTutorialTriggerCallback -= new Callback<TutorialTrigger, float>(this.OnTutorialTriggerCallback);
+                this.tutorInfos[i].tutorTrigger.OnTutorialTriggerCallback -= this.OnTutorialTriggerCallback;
             }
         }
     }
@@ -59,7 +59,7 @@ public class TutorialManager : MonoBehaviour
     {
         this.tutorialAnimator.gameObject.SetActive(true);
         // Each shown dialog adds this handler once, and HideTutorial removes it.
-        this._currentInfo.tutorialUI.OnTutorialTextFinished += new Callback(this.HideTutorial);
+        this._currentInfo.tutorialUI.OnTutorialTextFinished += this.HideTutorial;
     }
 
     public void Update()
@@ -88,7 +88,7 @@ public class TutorialManager : MonoBehaviour
 
     public void HideTutorial()
     {
-        this._currentInfo.tutorialUI.OnTutorialTextFinished -= new Callback(this.HideTutorial);
+        this._currentInfo.tutorialUI.OnTutorialTextFinished -= this.HideTutorial;
         this._audioSource.Play();
         this.tutorialAnimator.SetTrigger("HideTutorial");
         // Waits for the length of the animator state in this frame before deactivating the

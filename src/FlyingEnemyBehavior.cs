@@ -329,10 +329,10 @@ public class FlyingEnemyBehavior : Updater
     {
         _facingRight = !_facingRight;
 
-        var temp = transform.localScale;
+        var scale = transform.localScale;
 
-        temp.x *= -1f;
+        scale.x *= -1f;
 
-        transform.localScale = temp;
+        transform.localScale = scale;
     }
 }

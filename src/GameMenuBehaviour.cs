@@ -331,20 +331,20 @@ public class GameMenuBehaviour : Updater
     /// Waiting one frame lets the object's animator enter its current state before the state length
     /// is read. The photo button skips the mission sound.
     /// </summary>
-    IEnumerator WaitForAnimationEnd(GameObject gameObject)
+    IEnumerator WaitForAnimationEnd(GameObject animatedObject)
     {
         yield return new WaitForEndOfFrame();
-        if (gameObject.name != "InstagramButton")
+        if (animatedObject.name != "InstagramButton")
         {
             _audioSource.PlayOneShot(missionCompletedSound);
         }
 
-        var anim = gameObject.GetComponent<Animator>();
+        var anim = animatedObject.GetComponent<Animator>();
         if (anim != null)
         {
             yield return new WaitForSeconds(anim.GetCurrentAnimatorStateInfo(0).length);
         }
-        gameObject.SetActive(false);
+        animatedObject.SetActive(false);
     }
 
     void OnPlayerWasHitted(FlyingEnemyBehavior enemy)

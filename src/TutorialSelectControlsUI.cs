@@ -48,10 +48,10 @@ public class TutorialSelectControlsUI : TutorialUI
     /// After any Select call exactly one glow is active. DisableDialog reads these to tell whether
     /// a scheme was chosen.
     /// </summary>
-    private void UpdateGlow(bool buttonSelected, bool tintSelected, bool newSystemSelected)
+    private void UpdateGlow(bool buttonSelected, bool tiltSelected, bool newSystemSelected)
     {
         buttonsGlow.SetActive(buttonSelected);
-        tiltGlow.SetActive(tintSelected);
+        tiltGlow.SetActive(tiltSelected);
         newSystemGlow.SetActive(newSystemSelected);
     }
 

@@ -184,7 +184,7 @@ public class MainMenuManager : BaseViewManager
         }
 
         // Sound plays only when leaving level select.
-        SetAndHideView(chapterSelectView, currentView == levelSelectView ? true : false);
+        SetAndHideView(chapterSelectView, currentView == levelSelectView);
     }
 
     public void ShowLevelSelect()

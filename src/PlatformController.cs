@@ -18,7 +18,7 @@ public class PlatformController : MonoBehaviour {
 		for (int i = 0; i < CountOfPlatroforms; i++) {
 			// The whole pool is created once at start; Place only moves these instances and
 			// creates none.
-			_platforms.Add( (GameObject) Instantiate ( PlatformPrefab ));
+			_platforms.Add( Instantiate ( PlatformPrefab ));
 		}
 		Place();
 	}

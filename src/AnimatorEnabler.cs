@@ -46,19 +46,19 @@ public class AnimatorEnabler : MonoBehaviour {
         }
     }
 
-    private IEnumerator EnableAnimator ( Animator a ) {
+    private IEnumerator EnableAnimator ( Animator animator ) {
         // Each component waits 0.3 to waitForAnimation seconds, so they don't all start together.
         yield return new WaitForSeconds(Random.Range(0.3f, waitForAnimation));
         // The component may have been destroyed during the wait.
-        if ( a != null ) {
-            a.enabled = true;
+        if ( animator != null ) {
+            animator.enabled = true;
         }
     }
 
-    private IEnumerator EnableAnimation ( Animation a ) {
+    private IEnumerator EnableAnimation ( Animation animation ) {
         yield return new WaitForSeconds(Random.Range(0.3f, waitForAnimation));
-        if ( a != null ) {
-            a.enabled = true;
+        if ( animation != null ) {
+            animation.enabled = true;
         }
     }
 

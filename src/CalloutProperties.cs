@@ -60,7 +60,7 @@ public class CalloutProperties : MonoBehaviour {
     /// Mirrors the cached position across the object for a negative offset, e.g. cached (2, 3) with
     /// -1 gives (-2, 3). The pivot and 180° turn flip the bubble so its tail faces the object.
     /// </summary>
-    public Vector3 GetRandomPosition(RectTransform transform, float xOffset) {
+    public Vector3 GetRandomPosition(RectTransform contentTransform, float xOffset) {
         Vector3 randomPos = _calloutPosition;
 
         calloutCanvas.pivot = xOffset > 0f ? Vector2.zero : Vector2.right;
@@ -69,11 +69,11 @@ public class CalloutProperties : MonoBehaviour {
 
         if (xOffset == 1) {
             calloutParent.localRotation = Quaternion.Euler(0f, 180f, 0f);
-            transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+            contentTransform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 
         } else {
             calloutParent.localRotation = Quaternion.Euler(Vector3.zero);
-            transform.localRotation = Quaternion.Euler(Vector3.zero);
+            contentTransform.localRotation = Quaternion.Euler(Vector3.zero);
         }
 
         return randomPos;

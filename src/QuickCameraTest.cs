@@ -32,18 +32,18 @@ public class QuickCameraTest : Updater {
     void Awake() {
         _testObjects = new List<BoundsAndObject>();
 
-        QuickTestObject[] _qtos = FindObjectsOfType<QuickTestObject>();
-        for (int i = 0; i < _qtos.Length; i++) {
+        QuickTestObject[] qtos = FindObjectsOfType<QuickTestObject>();
+        for (int i = 0; i < qtos.Length; i++) {
             // Only flying enemies keep their QuickTestObject, so only their bounds are refreshed
             // while they move. Other objects keep the bounds from startup.
-            if (_qtos[i].GetComponent<FlyingEnemyBehavior>()) {
-                _testObjects.Add(new BoundsAndObject(_qtos[i].Bounds, _qtos[i].gameObject, _qtos[i]));
+            if (qtos[i].GetComponent<FlyingEnemyBehavior>()) {
+                _testObjects.Add(new BoundsAndObject(qtos[i].Bounds, qtos[i].gameObject, qtos[i]));
             } else {
-                _testObjects.Add(new BoundsAndObject(_qtos[i].Bounds, _qtos[i].gameObject));
+                _testObjects.Add(new BoundsAndObject(qtos[i].Bounds, qtos[i].gameObject));
             }
             // Everything starts off, and the Testing call below turns back on whatever is in view
             // at once.
-            _qtos[i].gameObject.SetActive(false);
+            qtos[i].gameObject.SetActive(false);
         }
 
         _started = true;

@@ -14,9 +14,9 @@ public class QuickTestObject : MonoBehaviour {
     #endregion
 
     public Rect GetRect() {
-        Bounds b = GetMaxBounds();
+        Bounds bounds = GetMaxBounds();
 
-        return new Rect(transform.position.x - b.extents.x, transform.position.y - b.extents.y, b.size.x, b.size.y);
+        return new Rect(transform.position.x - bounds.extents.x, transform.position.y - bounds.extents.y, bounds.size.x, bounds.size.y);
     }
 
     /// <summary>

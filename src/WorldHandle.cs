@@ -169,10 +169,10 @@ public class WorldHandle : Updater
         {
             // Mirrored during the mushroom effect. Example: acceleration.x 0.2 gives CurAngle 20,
             // which the setter clamps to ±rotationAngle.
-            float cur = (Input.acceleration.x - _accX) * (_mushroomEffect ? -1 : 1);
+            float tilt = (Input.acceleration.x - _accX) * (_mushroomEffect ? -1 : 1);
 
-            CurAngle = cur * maxAngle;                        
-            _accAngle += cur * maxAngle * Time.deltaTime * accelerationRotationSpeed;            
+            CurAngle = tilt * maxAngle;                        
+            _accAngle += tilt * maxAngle * Time.deltaTime * accelerationRotationSpeed;            
             // The camera roll builds up over frames but is held to ±3°.
             _accAngle = Mathf.Clamp(_accAngle, -3, 3);
             return;

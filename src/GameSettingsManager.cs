@@ -335,8 +335,7 @@ public class GameSettingsManager
 
         for (int i = 0; i < Files.Length; i++)
         {
-            FileInfo file = Files[i];
-            file.Delete();
+            Files[i].Delete();
         }
     }
 

@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public partial class PictureProperties
-{
-    public UnityEngine.UI.Image source;
-    public Sprite sprite;
-}
-
 /// <summary>
 /// Friends screen that shows each friend's picture only if that friend is unlocked.
 /// </summary>

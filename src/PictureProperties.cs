@@ -5,8 +5,10 @@ using UnityEngine.UI;
 /// Serializable so the Unity inspector can edit its fields inside lists.
 /// </summary>
 [System.Serializable]
-public partial class PictureProperties
+public class PictureProperties
 {
+	public UnityEngine.UI.Image source;
+	public Sprite sprite;
 	public Sprite friendSprite;
 	public string pictureOrFriendName;
 	public string pictureCaption;

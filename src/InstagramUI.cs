@@ -96,7 +96,7 @@ public class InstagramUI : MonoBehaviour
             tex.LoadImage(fileData); 
 
             RectTransform instagram_ui = Instantiate(instagramPrefab, Vector3.zero, Quaternion.identity);
-            var image = instagram_ui.GetComponent<ScreenshotProperties>();
+            var screenshot = instagram_ui.GetComponent<ScreenshotProperties>();
 
             string screenName = Path.GetFileNameWithoutExtension(screens[i]);
 
@@ -106,24 +106,24 @@ public class InstagramUI : MonoBehaviour
             {
                 string[] levelName = screenName.Split('_');
 
-                image.screenshotName.text = LocalizationManager.Instance.LocalizedText("istashot_finished_name").ToUpper() + levelName[1];
-                image.screenshotDescription.text = LocalizationManager.Instance.LocalizedText("istashot_finished_tags");
+                screenshot.screenshotName.text = LocalizationManager.Instance.LocalizedText("istashot_finished_name").ToUpper() + levelName[1];
+                screenshot.screenshotDescription.text = LocalizationManager.Instance.LocalizedText("istashot_finished_tags");
             }
             else
             {
                 // Other file names serve as localization key prefixes, with "_name" and "_tags"
                 // added.
-                image.screenshotName.text = LocalizationManager.Instance.LocalizedText(screenName + "_name").ToUpper();
-                image.screenshotDescription.text = LocalizationManager.Instance.LocalizedText(screenName + "_tags");
+                screenshot.screenshotName.text = LocalizationManager.Instance.LocalizedText(screenName + "_name").ToUpper();
+                screenshot.screenshotDescription.text = LocalizationManager.Instance.LocalizedText(screenName + "_tags");
             }
 
 
-            RawImage points_image = image.image;
+            RawImage screenshotImage = screenshot.image;
 
 			instagram_ui.SetParent(scrollRect.content);
 			instagram_ui.localScale = Vector3.one;
 
-			points_image.texture = tex;
+			screenshotImage.texture = tex;
 		}
 
 		// Snapping is enabled shortly after the new items are parented.

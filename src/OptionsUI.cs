@@ -40,8 +40,8 @@ public class OptionsUI : MonoBehaviour
 			GameSettingsManager.Instance.SetButtonsInput((int)buttonsSlider.value);
 		}
 		// The slider's -40 end is saved as -80; any other position is saved unchanged.
-		GameSettingsManager.Instance.SetMusicVolume(((musicSlider.value == -40f) ? (-80f) : musicSlider.value));
-		GameSettingsManager.Instance.SetSFXVolume(((sfxSlider.value == -40f) ? (-80f) : sfxSlider.value));
+		GameSettingsManager.Instance.SetMusicVolume(musicSlider.value == -40f ? -80f : musicSlider.value);
+		GameSettingsManager.Instance.SetSFXVolume(sfxSlider.value == -40f ? -80f : sfxSlider.value);
 	}
 
 	private void Start()
@@ -50,9 +50,9 @@ public class OptionsUI : MonoBehaviour
 		sfxSlider.value = GameSettingsManager.Instance.SFXVolume;
 		if ((bool)accelerometerSlider && (bool)buttonsSlider)
 		{
-			accelerometerSlider.value = ((GameSettingsManager.Instance.IsAccelerometerInput) ? 1u : 0u);
+			accelerometerSlider.value = GameSettingsManager.Instance.IsAccelerometerInput ? 1f : 0f;
 			// The two steering sliders always hold opposite values: 1 on one means 0 on the other.
-			buttonsSlider.value = ((accelerometerSlider.value == 1f) ? 0u : 1u);
+			buttonsSlider.value = accelerometerSlider.value == 1f ? 0f : 1f;
 		}
 	}
 

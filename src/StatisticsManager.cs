@@ -78,7 +78,7 @@ public class StatisticsManager : MonoBehaviour {
         set {
             // The dumpling counter advances only when the count rises and the chapter index is
             // below 6. Lower or equal assignments leave it alone.
-            if (value > _hinkaliCount && ChaptersController.Instance.CurrentChapterIndex < 6)
+            if (value > _hinkaliCount && ChaptersController.Instance.CurrentChapterIndex < ChaptersController.chapters)
             {
                 UpdateDumlingsAchievements();
             }

@@ -6,7 +6,7 @@ using Xunit;
 using Ch = CharacterSelectController.CharacterType;
 using Fr = MyFriendsManager.FriendType;
 
-/// <summary>Issue 8, jobs 6-10: the level's creatures, triggers, newcomers, tutorial and photos.</summary>
+/// <summary>The level's creatures, triggers, newcomers, tutorial and photos.</summary>
 public class LevelObjectsTests : GameTest
 {
     /// <summary>An object under parent; inactive ones let a test wire fields before Awake, as a scene does.</summary>

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using Cat = CharacterSelectController.CharacterType;
 
-/// <summary>Issue 7, jobs 7-12: photo feed, achievements, options, about us, loading screens, rate us.</summary>
+/// <summary>The menu's other views: photo feed, achievements, options, about us, loading screens, rate us.</summary>
 public class MenuExtrasTests : GameTest
 {
     static GameObject Go(string name, Component parent = null, bool active = true)

@@ -9,7 +9,7 @@ using Xunit;
 using Cat = CharacterSelectController.CharacterType;
 using FriendType = MyFriendsManager.FriendType;
 
-/// <summary>Issue 7, jobs 1-6: first run, menu views, chapters, levels, characters, friends screen.</summary>
+/// <summary>The main menu: first run, menu views, chapters, levels, characters, friends screen.</summary>
 public class MenuTests : GameTest
 {
     MenuScene next;
@@ -57,7 +57,7 @@ public class MenuTests : GameTest
         Levels.UnlockLevels(1, 50);
     }
 
-    // Job 1
+    // First run
     [Fact]
     public void FirstRunLocksEverythingOnceAndLaterStartsKeepProgress()
     {
@@ -94,7 +94,7 @@ public class MenuTests : GameTest
         NoErrors();
     }
 
-    // Job 2
+    // Menu views
     [Fact]
     public void MenuViewsChangeOnTheHideEventAndEscapeGoesBack()
     {
@@ -189,7 +189,7 @@ public class MenuTests : GameTest
         NoErrors();
     }
 
-    // Job 3
+    // Chapters
     [Fact]
     public void ChaptersShowLockAndStarsAndTheArrowsMoveBetweenThem()
     {
@@ -240,7 +240,7 @@ public class MenuTests : GameTest
         NoErrors();
     }
 
-    // Job 4
+    // Levels
     [Fact]
     public void LevelsShowTheirStateAndThePlayButtonLoadsTheLevel()
     {
@@ -293,7 +293,7 @@ public class MenuTests : GameTest
         Assert.Equal("Level6.5", Scene);
     }
 
-    // Job 5
+    // Characters
     [Fact]
     public void SelectingACharacterSavesItAndTheMenuShowsIt()
     {
@@ -389,7 +389,7 @@ public class MenuTests : GameTest
         NoErrors();
     }
 
-    // Job 6
+    // Friends screen
     [Fact]
     public void FriendsScreenShowsUnlockedFriendsWithAGlowUntilScrolledToAndShares()
     {
@@ -442,7 +442,7 @@ public class MenuTests : GameTest
         NoErrors();
     }
 
-    // Rules the jobs rest on
+    // Rules the menus rest on
     [Fact]
     public void OnlyRegisteredItemsUnlockAndALockPutsBackTheNewFlagsAndTheCat()
     {

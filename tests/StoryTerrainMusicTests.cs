@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 9: stories, game end and terrain here; the prototype scene and music in StoryTerrainMusicTests.Prototype.cs.
+// Stories, game end and terrain here; the prototype scene and music in StoryTerrainMusicTests.Prototype.cs.
 public partial class StoryTerrainMusicTests : GameTest
 {
     static GameObject Off(string name) { var g = new GameObject(name); g.SetActive(false); return g; }

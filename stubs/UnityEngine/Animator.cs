@@ -98,12 +98,12 @@ namespace UnityEngine
             var s = Get(name);
             var old = current;
             bool run = isActiveAndEnabled;
-            if (run && old != null) foreach (var b in Of(old)) Safe(() => b.OnStateExit(this, Info(old), 0));
+            if (run && old != null) foreach (var b in BehavioursOf(old)) Safe(() => b.OnStateExit(this, Info(old), 0));
             current = s;
-            if (run) foreach (var b in Of(s)) Safe(() => b.OnStateEnter(this, Info(s), 0));
+            if (run) foreach (var b in BehavioursOf(s)) Safe(() => b.OnStateEnter(this, Info(s), 0));
         }
         static void Safe(System.Action a) { try { a(); } catch (System.Exception e) { Debug.LogException(e); } }
-        List<StateMachineBehaviour> Of(State s) { var l = new List<StateMachineBehaviour>(s.behaviours); l.AddRange(everyState); return l; }
+        List<StateMachineBehaviour> BehavioursOf(State s) { var l = new List<StateMachineBehaviour>(s.behaviours); l.AddRange(everyState); return l; }
 
         /// <summary>Once a frame: enters the default state, or calls OnStateUpdate of the current one.</summary>
         internal static void UpdateAll()
@@ -113,7 +113,7 @@ namespace UnityEngine
                 if (a.destroyed || !a.isActiveAndEnabled) continue;
                 if (a.current == null) { if (a.first != null) a.SetState(a.first.name); continue; }
                 var s = a.current;
-                foreach (var b in a.Of(s)) if (a.current == s && a.isActiveAndEnabled) Safe(() => b.OnStateUpdate(a, a.Info(s), 0));
+                foreach (var b in a.BehavioursOf(s)) if (a.current == s && a.isActiveAndEnabled) Safe(() => b.OnStateUpdate(a, a.Info(s), 0));
             }
         }
     }

@@ -31,37 +31,37 @@ namespace UnityEngine
     /// <summary>Saved values in memory; Save() writes persistentDataPath/PlayerPrefs.txt, read back at first use.</summary>
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> d;
+        static Dictionary<string, object> loaded;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
-        static Dictionary<string, object> D
+        static Dictionary<string, object> Values
         {
             get
             {
-                if (d != null) return d;
-                d = new Dictionary<string, object>();
+                if (loaded != null) return loaded;
+                loaded = new Dictionary<string, object>();
                 if (File.Exists(FilePath))
                     foreach (var line in File.ReadAllLines(FilePath))
                     {
                         var p = line.Split('\t');
                         if (p.Length != 3) continue;
-                        if (p[0] == "i") d[p[1]] = int.Parse(p[2], CultureInfo.InvariantCulture);
-                        else d[p[1]] = float.Parse(p[2], CultureInfo.InvariantCulture);
+                        if (p[0] == "i") loaded[p[1]] = int.Parse(p[2], CultureInfo.InvariantCulture);
+                        else loaded[p[1]] = float.Parse(p[2], CultureInfo.InvariantCulture);
                     }
-                return d;
+                return loaded;
             }
         }
-        internal static void Unload() => d = null;
+        internal static void Unload() => loaded = null;
 
-        public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => D.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static void SetInt(string key, int value) => D[key] = value;
-        public static void SetFloat(string key, float value) => D[key] = value;
-        public static bool HasKey(string key) => D.ContainsKey(key);
-        public static void DeleteKey(string key) => D.Remove(key);
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static void SetInt(string key, int value) => Values[key] = value;
+        public static void SetFloat(string key, float value) => Values[key] = value;
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void DeleteKey(string key) => Values.Remove(key);
         public static void Save()
         {
             var lines = new List<string>();
-            foreach (var kv in D)
+            foreach (var kv in Values)
                 lines.Add(kv.Value is int i ? "i\t" + kv.Key + "\t" + i.ToString(CultureInfo.InvariantCulture)
                     : "f\t" + kv.Key + "\t" + ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture));
             File.WriteAllLines(FilePath, lines);

@@ -148,10 +148,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Inv> invokes = new List<Inv>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<Object> pending = new List<Object>();
         internal static readonly List<KeyValuePair<double, Object>> timed = new List<KeyValuePair<double, Object>>();
-        internal class Inv { public MonoBehaviour mb; public string name; public double at; public float rep; }
+        internal class Invocation { public MonoBehaviour owner; public string name; public double at; public float repeatRate; }
 
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static MethodInfo Find(Type type, string name)
@@ -247,10 +247,10 @@ namespace UnityEngine
             foreach (var i in invokes.ToArray())
             {
                 if (!invokes.Contains(i)) continue;
-                if (!i.mb) { invokes.Remove(i); continue; }
+                if (!i.owner) { invokes.Remove(i); continue; }
                 if (Time.t + 1e-6 < i.at) continue;
-                if (i.rep > 0f) i.at += i.rep; else invokes.Remove(i);
-                Send(i.mb, i.name);
+                if (i.repeatRate > 0f) i.at += i.repeatRate; else invokes.Remove(i);
+                Send(i.owner, i.name);
             }
         }
 

@@ -13,7 +13,7 @@ namespace UnityEngine
     /// </summary>
     internal static class Cloner
     {
-        const BindingFlags F = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags DeclaredFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly stubs = typeof(Object).Assembly;
         static bool Engine(Type t) => t.Assembly == stubs && t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
 
@@ -32,17 +32,17 @@ namespace UnityEngine
             foreach (var kv in new List<KeyValuePair<object, object>>(map))
                 if (kv.Key is Component) CopyFields(kv.Key, kv.Value, map);
             root.name = src.name + "(Clone)";
-            root.self = false;
+            root.localActive = false;
             if (!(parent is null)) root.transform.SetParent(parent, false);
             if (place) { root.transform.position = pos; root.transform.rotation = rot; }
-            root.self = src.self;
+            root.localActive = src.localActive;
             if (root.activeInHierarchy) root.Activate();
             return (T)map[original];
         }
 
         static GameObject CloneTree(GameObject s, Dictionary<object, object> map)
         {
-            var g = new GameObject(s.name, false) { tag = s.tag, layer = s.layer, self = s.self };
+            var g = new GameObject(s.name, false) { tag = s.tag, layer = s.layer, localActive = s.localActive };
             map[s] = g;
             foreach (var c in s.comps)
             {
@@ -75,7 +75,7 @@ namespace UnityEngine
             {
                 if (t == typeof(Object) || t == typeof(Component) || t == typeof(MonoBehaviour)) continue;
                 bool all = Engine(t);
-                foreach (var f in t.GetFields(F))
+                foreach (var f in t.GetFields(DeclaredFields))
                 {
                     if (t == typeof(Transform) && (f.Name == "par" || f.Name == "kids")) continue;
                     if (!all && !Serialized(f)) continue;
@@ -113,7 +113,7 @@ namespace UnityEngine
             {
                 if (!all || !HasRefs(v.GetType())) return v;
                 var box = RuntimeHelpers.GetUninitializedObject(v.GetType());
-                foreach (var f in v.GetType().GetFields(F)) f.SetValue(box, Copy(f.GetValue(v), map, true));
+                foreach (var f in v.GetType().GetFields(DeclaredFields)) f.SetValue(box, Copy(f.GetValue(v), map, true));
                 return box;
             }
             if (map.TryGetValue(v, out var done)) return done;

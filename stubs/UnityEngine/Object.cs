@@ -113,10 +113,10 @@ namespace UnityEngine
             foreach (var c in World.coroutines.ToArray()) if (ReferenceEquals(c.owner, this)) World.Finish(c);
         }
 
-        public void Invoke(string methodName, float time) => World.invokes.Add(new World.Inv { mb = this, name = methodName, at = Time.t + time });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => World.invokes.Add(new World.Inv { mb = this, name = methodName, at = Time.t + time, rep = repeatRate });
-        public void CancelInvoke() => World.invokes.RemoveAll(i => ReferenceEquals(i.mb, this));
-        public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => ReferenceEquals(i.mb, this) && i.name == methodName);
+        public void Invoke(string methodName, float time) => World.invokes.Add(new World.Invocation { owner = this, name = methodName, at = Time.t + time });
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => World.invokes.Add(new World.Invocation { owner = this, name = methodName, at = Time.t + time, repeatRate = repeatRate });
+        public void CancelInvoke() => World.invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
+        public void CancelInvoke(string methodName) => World.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.name == methodName);
     }
 
     /// <summary>Thrown, as in Unity, when a destroyed object is used.</summary>
@@ -126,7 +126,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
-        internal bool self = true, asset;
+        internal bool localActive = true, asset;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
@@ -141,12 +141,12 @@ namespace UnityEngine
 
         public Transform transform => (Transform)comps[0];
         public GameObject gameObject => this;
-        public bool activeSelf => self;
+        public bool activeSelf => localActive;
         public bool activeInHierarchy
         {
             get
             {
-                if (!self || destroyed) return false;
+                if (!localActive || destroyed) return false;
                 var p = comps.Count > 0 ? transform.par : null;
                 return p is null ? !asset : p.go.activeInHierarchy;
             }
@@ -156,20 +156,20 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
-            if (self == value) return;
+            if (localActive == value) return;
             bool was = activeInHierarchy;
-            self = value;
+            localActive = value;
             if (was != activeInHierarchy) { if (value) Activate(); else Deactivate(); }
         }
         internal void Activate()
         {
             foreach (var c in comps.ToArray()) if (c is MonoBehaviour m && !m.destroyed && activeInHierarchy) m.Wake();
-            foreach (var k in transform.kids.ToArray()) if (k.go.self && activeInHierarchy) k.go.Activate();
+            foreach (var k in transform.kids.ToArray()) if (k.go.localActive && activeInHierarchy) k.go.Activate();
         }
         internal void Deactivate()
         {
             foreach (var c in comps.ToArray()) if (c is MonoBehaviour m) m.Sleep();
-            foreach (var k in transform.kids.ToArray()) if (k.go.self) k.go.Deactivate();
+            foreach (var k in transform.kids.ToArray()) if (k.go.localActive) k.go.Deactivate();
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

@@ -50,8 +50,8 @@ namespace UnityEngine
                 for (int x = 0; x < width; x++)
                 {
                     Color c = _pixels[y * width + x];
-                    raw[k++] = B(c.r); raw[k++] = B(c.g); raw[k++] = B(c.b);
-                    if (ch == 4) raw[k++] = B(c.a);
+                    raw[k++] = ToByte(c.r); raw[k++] = ToByte(c.g); raw[k++] = ToByte(c.b);
+                    if (ch == 4) raw[k++] = ToByte(c.a);
                 }
             }
             var z = new MemoryStream();
@@ -65,7 +65,7 @@ namespace UnityEngine
             return png.ToArray();
         }
 
-        static byte B(float v) { return (byte)Math.Round(Mathf.Clamp01(v) * 255f); }
+        static byte ToByte(float v) { return (byte)Math.Round(Mathf.Clamp01(v) * 255f); }
         static uint BE(byte[] d, int i) { return (uint)(d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]); }
         static void PutBE(byte[] d, int i, uint v) { d[i] = (byte)(v >> 24); d[i + 1] = (byte)(v >> 16); d[i + 2] = (byte)(v >> 8); d[i + 3] = (byte)v; }
 

@@ -45,13 +45,13 @@ Show();
 string line;
 while ((line = Console.ReadLine()) != null)
 {
-    var p = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+    var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
     int n = 0;
-    if (p.Length == 0) continue;
-    Console.WriteLine("> " + string.Join(" ", p));
-    if (p.Length > 1 && !int.TryParse(p[1], out n)) { Console.WriteLine("not a number: " + p[1]); continue; }
+    if (words.Length == 0) continue;
+    Console.WriteLine("> " + string.Join(" ", words));
+    if (words.Length > 1 && !int.TryParse(words[1], out n)) { Console.WriteLine("not a number: " + words[1]); continue; }
     // A button's handler that throws is logged, as the engine does, and the game runs on.
-    try { Press(p[0], n); }
+    try { Press(words[0], n); }
     catch (Exception e) { Debug.LogException(e is TargetInvocationException ? e.InnerException : e); }
     Settle();
     if (EngineHost.Log.Contains("Application.Quit")) { Console.WriteLine("the game quits"); break; }
@@ -62,31 +62,31 @@ if (errors > 0) Console.WriteLine(errors + " errors logged");
 return errors > 0 ? 1 : 0;
 
 // A button: the manager's public method of that name; levels, chapters, play, dialogs through their buttons; back is Escape.
-void Press(string b, int n)
+void Press(string button, int n)
 {
-    var d = menu.confirmationManager;
-    int v = Array.IndexOf(shows, b);
-    if (b == "back") Input.PressKey(KeyCode.Escape);
-    else if (b == "yes" || b == "no")
+    var dialogs = menu.confirmationManager;
+    int viewIndex = Array.IndexOf(shows, button);
+    if (button == "back") Input.PressKey(KeyCode.Escape);
+    else if (button == "yes" || button == "no")
     {
-        var dialog = d.confirmationDialogUI.gameObject.activeInHierarchy ? d.confirmationDialogUI : d.unlockedChapterDialogUI;
-        Click(b == "yes" ? dialog.yesButton : dialog.noButton);
+        var dialog = dialogs.confirmationDialogUI.gameObject.activeInHierarchy ? dialogs.confirmationDialogUI : dialogs.unlockedChapterDialogUI;
+        Click(button == "yes" ? dialog.yesButton : dialog.noButton);
     }
-    else if (b == "UnlockAll") menu.optionsView.GetComponent<OptionsMenuManager>().UnlockAll();
-    else if (b == "PlayLevel") Click(menu.playButton.GetComponent<Button>());
-    else if (b == "SetPlayButtonPosAndShowMissions") Click(Levels().Where(l => l.lvlIndex == n).Select(l => l.unlockedImage.GetComponent<Button>()).FirstOrDefault());
-    else if (b == "ShowLevelSelect" && n > 0)
+    else if (button == "UnlockAll") menu.optionsView.GetComponent<OptionsMenuManager>().UnlockAll();
+    else if (button == "PlayLevel") Click(menu.playButton.GetComponent<Button>());
+    else if (button == "SetPlayButtonPosAndShowMissions") Click(Levels().Where(l => l.lvlIndex == n).Select(l => l.unlockedImage.GetComponent<Button>()).FirstOrDefault());
+    else if (button == "ShowLevelSelect" && n > 0)
     {
         // A locked chapter's lock covers its button.
         var c = n <= 6 ? menu.chaptersArray[n - 1] : null;
         Click(c && !c.lockedRect.gameObject.activeSelf ? c.GetComponent<Button>() : null);
     }
-    else if (v >= 0 && menu.currentView == menu.transform.Find(views[v]).gameObject) Console.WriteLine("that view is shown already");
+    else if (viewIndex >= 0 && menu.currentView == menu.transform.Find(views[viewIndex]).gameObject) Console.WriteLine("that view is shown already");
     else
     {
-        var m = typeof(MainMenuManager).GetMethod(b, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-        if (m == null) Console.WriteLine("no such button: " + b);
-        else m.Invoke(menu, null);
+        var method = typeof(MainMenuManager).GetMethod(button, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+        if (method == null) Console.WriteLine("no such button: " + button);
+        else method.Invoke(menu, null);
     }
 }
 
@@ -106,16 +106,16 @@ LevelUI[] Levels() => ShownChapter()?.levelsParent.GetComponentsInChildren<Level
 void Show()
 {
     var m = menu;
-    var v = m.currentView;
-    Console.WriteLine("view: " + (v ? v.name : "none"));
-    if (v == m.chapterSelectView)
+    var view = m.currentView;
+    Console.WriteLine("view: " + (view ? view.name : "none"));
+    if (view == m.chapterSelectView)
     {
-        Console.WriteLine("  centred: " + v.GetComponent<ChapterSelectorUI>().chapterName.text);
+        Console.WriteLine("  centred: " + view.GetComponent<ChapterSelectorUI>().chapterName.text);
         foreach (var c in m.chaptersArray)
             Console.WriteLine("  " + c.chapterName + ": " + (!c.lockedRect.gameObject.activeSelf ? "unlocked, stars " + c.starsCount.text
                 : "locked" + (c.lockedText && c.lockedText.text != "" ? ", " + c.lockedText.text + " (" + c.starsUnlockCount.text + ")" : "")));
     }
-    else if (v == m.levelSelectView)
+    else if (view == m.levelSelectView)
     {
         Console.WriteLine("  " + ShownChapter()?.chapterName);
         foreach (var l in Levels())
@@ -125,13 +125,13 @@ void Show()
         if (m.missionsParent.gameObject.activeSelf)
             foreach (var t in m.missionsParent.GetComponent<MissionsUI>().missionsText) Console.WriteLine("  mission: " + t.text);
     }
-    else if (v == m.characterView)
-        Console.WriteLine("  " + string.Join(", ", v.GetComponentsInChildren<CharacterUI>().Select(c => c.name
+    else if (view == m.characterView)
+        Console.WriteLine("  " + string.Join(", ", view.GetComponentsInChildren<CharacterUI>().Select(c => c.name
             + (c.unlockedCharacter.activeSelf ? " (" + c.selectedText.GetComponent<Text>().text + ")" : " locked"))));
-    else if (v == m.friendsView)
+    else if (view == m.friendsView)
     {
-        var f = v.GetComponentsInChildren<FriendUI>();
-        Console.WriteLine("  friends unlocked: " + f.Count(x => x.unlockedCharacter.activeSelf) + "/" + f.Length);
+        var friends = view.GetComponentsInChildren<FriendUI>();
+        Console.WriteLine("  friends unlocked: " + friends.Count(x => x.unlockedCharacter.activeSelf) + "/" + friends.Length);
     }
     foreach (var d in new[] { m.confirmationManager.confirmationDialogUI, m.confirmationManager.unlockedChapterDialogUI })
         if (d.gameObject.activeInHierarchy) Console.WriteLine("dialog: " + d.message.text + (d.noButton ? " [yes/no]" : " [yes]"));
@@ -395,12 +395,12 @@ void Build(string scene)
 public class ClipEnd : StateMachineBehaviour
 {
     public Action<Animator> end;
-    float t;
-    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { t = 0f; }
+    float elapsed;
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { elapsed = 0f; }
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if ((t += Time.deltaTime) < stateInfo.length) return;
-        t = float.NegativeInfinity;
+        if ((elapsed += Time.deltaTime) < stateInfo.length) return;
+        elapsed = float.NegativeInfinity;
         end(animator);
     }
 }

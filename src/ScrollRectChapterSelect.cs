@@ -26,16 +26,16 @@ public class ScrollRectChapterSelect : ScrollRectSnap {
     public override void OnEnable() {
         // Restores the current chapter's index before the base tween runs. The base OnDisable
         // resets it to 0. FindIndex gives -1 when no chapter matches.
-        minObjectNum = Array.FindIndex(_chapters, chapter => (int)chapter.chapterIndex == ChaptersController.Instance.CurrentChapterIndex);
-        if (minObjectNum == 0) {
+        selectedIndex = Array.FindIndex(_chapters, chapter => (int)chapter.chapterIndex == ChaptersController.Instance.CurrentChapterIndex);
+        if (selectedIndex == 0) {
             DoButtonFade(rightButton, dafultButtonAlpha, 0.1f);
         }
-        else if (minObjectNum == ChildCount - 1) {
+        else if (selectedIndex == ChildCount - 1) {
             DoButtonFade(leftButton, dafultButtonAlpha, 0.1f);
         }
         base.OnEnable();
         if (OnStopDragging != null) {
-            OnStopDragging(minObjectNum);
+            OnStopDragging(selectedIndex);
         }
     }
 
@@ -84,35 +84,35 @@ public class ScrollRectChapterSelect : ScrollRectSnap {
     /// </summary>
     private void ScrollToElementByButton(bool left) {
         if (OnDragging != null) {
-            OnDragging(minObjectNum);
+            OnDragging(selectedIndex);
         }
 
-        if (left && minObjectNum != 0) {
-            minObjectNum--;
+        if (left && selectedIndex != 0) {
+            selectedIndex--;
         }
-        else if (!left && minObjectNum != ChildCount - 1) {
-            minObjectNum++;
+        else if (!left && selectedIndex != ChildCount - 1) {
+            selectedIndex++;
         }
 
-        MoveToSelectedItem(minObjectNum, timeToReachPosition, Ease.OutQuint);
+        MoveToSelectedItem(selectedIndex, timeToReachPosition, Ease.OutQuint);
 
         if (OnStopDragging != null) {
-            OnStopDragging(minObjectNum);
+            OnStopDragging(selectedIndex);
         }
     }
 
     /// <summary>
-    /// The base drag logic may change minObjectNum between these two notifications.
+    /// The base drag logic may change selectedIndex between these two notifications.
     /// </summary>
     public override void OnEndDrag(PointerEventData eventData) {
         if (OnDragging != null) {
-            OnDragging(minObjectNum);
+            OnDragging(selectedIndex);
         }
 
         base.OnEndDrag(eventData);
 
         if (OnStopDragging != null) {
-            OnStopDragging(minObjectNum);
+            OnStopDragging(selectedIndex);
         }
     }
 }

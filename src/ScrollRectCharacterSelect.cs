@@ -12,7 +12,7 @@ public class ScrollRectCharacterSelect : ScrollRectSnap {
 
     public override void OnEnable() {
         // Re-selects the current character after the base OnDisable reset the index to 0.
-        minObjectNum = Array.FindIndex(_content.GetComponentsInChildren<CharacterUI>(),
+        selectedIndex = Array.FindIndex(_content.GetComponentsInChildren<CharacterUI>(),
                                        ch => ch.GetComponent<CharacterUI>().characterType ==
                                              CharacterSelectController.Instance.CurrentCharacter);
         base.OnEnable();
@@ -29,7 +29,7 @@ public class ScrollRectCharacterSelect : ScrollRectSnap {
     /// </summary>
     public override void OnBeginDrag(PointerEventData eventData) {
         if (OnUpdateView != null) {
-            OnUpdateView(minObjectNum);
+            OnUpdateView(selectedIndex);
 		}
     }
 
@@ -37,22 +37,22 @@ public class ScrollRectCharacterSelect : ScrollRectSnap {
     /// Listeners get the old index here and the new index when the tween starts.
     /// </summary>
     public void ScrollToLeft() {
-		if (minObjectNum > 0) {
+		if (selectedIndex > 0) {
             if (OnUpdateView != null) {
-                OnUpdateView(minObjectNum);
+                OnUpdateView(selectedIndex);
             }
-            minObjectNum--;
-            MoveToSelectedItem(minObjectNum, timeToReachPosition, Ease.OutQuint);
+            selectedIndex--;
+            MoveToSelectedItem(selectedIndex, timeToReachPosition, Ease.OutQuint);
         }
     }
 
     public void ScrollToRight() {
-		if (minObjectNum < ChildCount - 1) {
+		if (selectedIndex < ChildCount - 1) {
             if (OnUpdateView != null) {
-                OnUpdateView(minObjectNum);
+                OnUpdateView(selectedIndex);
             }
-            minObjectNum++;
-            MoveToSelectedItem(minObjectNum, timeToReachPosition, Ease.OutQuint);
+            selectedIndex++;
+            MoveToSelectedItem(selectedIndex, timeToReachPosition, Ease.OutQuint);
         }
     }
 }

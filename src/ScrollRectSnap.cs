@@ -19,7 +19,7 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandler 
     private bool _isDragging;
 
     protected RectTransform _content;
-    protected int minObjectNum;
+    protected int selectedIndex;
 
     public int ChildCount {
         get { return _childCount; }
@@ -39,15 +39,15 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandler 
     /// </summary>
     public virtual void OnEnable() {
         if (_isStarted) {
-            MoveToSelectedItem(minObjectNum, 0.35f, Ease.OutQuint);
+            MoveToSelectedItem(selectedIndex, 0.35f, Ease.OutQuint);
         }
         MainMenuManager.OnScrollViewHide += OnScrollViewHide;
     }
 
     public virtual void OnDisable() {
         MainMenuManager.OnScrollViewHide -= OnScrollViewHide;
-        // Subclasses that keep a selection must set minObjectNum again in OnEnable.
-        minObjectNum = 0;
+        // Subclasses that keep a selection must set selectedIndex again in OnEnable.
+        selectedIndex = 0;
     }
 
     private void OnScrollViewHide() {
@@ -71,7 +71,7 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandler 
         UpdateDistance();
         if (!_isStarted) {
             // The duration grows with the distance travelled: item 3 takes 0.4 s.
-            MoveToSelectedItem(minObjectNum, 0.1f * (minObjectNum + 1), Ease.OutQuart);
+            MoveToSelectedItem(selectedIndex, 0.1f * (selectedIndex + 1), Ease.OutQuart);
             _isStarted = true;
         }
     }
@@ -117,16 +117,16 @@ public class ScrollRectSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandler 
         // A drag must exceed 10 pixels to count. Dragging left moves to the next item, clamped at
         // both ends.
         if (eventData.pressPosition.x > eventData.position.x + 10) {
-            if (minObjectNum != _childCount - 1) {
-                minObjectNum++;
+            if (selectedIndex != _childCount - 1) {
+                selectedIndex++;
             }
         }
         else if (eventData.pressPosition.x < eventData.position.x - 10) {
-            if (minObjectNum != 0) {
-                minObjectNum--;
+            if (selectedIndex != 0) {
+                selectedIndex--;
             }
         }
 
-        MoveToSelectedItem(minObjectNum, timeToReachPosition);
+        MoveToSelectedItem(selectedIndex, timeToReachPosition);
     }
 }

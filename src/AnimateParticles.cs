@@ -61,6 +61,5 @@ public class AnimateParticles : MonoBehaviour
             yield return null;
         }
         this._changeParticleColor = null;
-        yield break;
     }
 }

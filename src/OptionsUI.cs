@@ -19,9 +19,9 @@ public class OptionsUI : MonoBehaviour
 	{
 		musicSlider.onValueChanged.AddListener(ChangeMusicVolume);
 		sfxSlider.onValueChanged.AddListener(ChangeSFXVolume);
-		// The two steering sliders are optional; they are wired only when both are assigned, and
-		// the (bool) cast is Unity's check that the object still exists.
-		if ((bool)accelerometerSlider && (bool)buttonsSlider)
+		// The two steering sliders are optional; they are wired only when both are assigned and
+		// still exist.
+		if (accelerometerSlider && buttonsSlider)
 		{
 			accelerometerSlider.onValueChanged.AddListener(AccelerometerControl);
 			buttonsSlider.onValueChanged.AddListener(ButtonsControl);
@@ -32,7 +32,7 @@ public class OptionsUI : MonoBehaviour
 	{
 		musicSlider.onValueChanged.RemoveListener(ChangeMusicVolume);
 		sfxSlider.onValueChanged.RemoveListener(ChangeSFXVolume);
-		if ((bool)accelerometerSlider && (bool)buttonsSlider)
+		if (accelerometerSlider && buttonsSlider)
 		{
 			accelerometerSlider.onValueChanged.RemoveListener(AccelerometerControl);
 			buttonsSlider.onValueChanged.RemoveListener(ButtonsControl);
@@ -48,7 +48,7 @@ public class OptionsUI : MonoBehaviour
 	{
 		musicSlider.value = GameSettingsManager.Instance.MusicVolume;
 		sfxSlider.value = GameSettingsManager.Instance.SFXVolume;
-		if ((bool)accelerometerSlider && (bool)buttonsSlider)
+		if (accelerometerSlider && buttonsSlider)
 		{
 			accelerometerSlider.value = GameSettingsManager.Instance.IsAccelerometerInput ? 1f : 0f;
 			// The two steering sliders always hold opposite values: 1 on one means 0 on the other.
